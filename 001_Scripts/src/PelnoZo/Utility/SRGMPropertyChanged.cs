@@ -1,0 +1,1 @@
+public delegate void SRGMPropertyChanged(object sender, string propertyName);

@@ -1,0 +1,8 @@
+namespace Config
+{
+    public class LevelConfig_Location : SubConfigBase
+    {
+		public int roleid;
+		public int sceneid;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Config
+{
+	public class MemoryConfig_Site : SubConfigBase
+	{
+		public int id;
+		public int status;
+	}
+}

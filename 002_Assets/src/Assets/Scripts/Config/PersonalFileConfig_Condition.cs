@@ -1,0 +1,9 @@
+namespace Config
+{
+	public class PersonalFileConfig_Condition : SubConfigBase
+	{
+		public int type;
+		public string param1;
+		public int param2;
+	}
+}

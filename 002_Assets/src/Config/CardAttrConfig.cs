@@ -1,0 +1,48 @@
+namespace Config
+{
+	using System.Collections.Generic;
+	using Newtonsoft.Json;
+	using Simplified;
+	public class CardAttrConfig: ConfigBase
+	{
+        private static CardAttrConfig s_instance;
+        public class Record
+        {
+			public int id;
+			public float star_factor;
+			public int star_lv_limit;
+			public float stage_factor;
+			public int evo_extra_lv;
+			public int rare_max_lv;
+			public int rare_max_star;
+			public int rare_max_stage;
+			public int star_reward;
+        }
+        [JsonProperty("sequence")]
+        private List<Record> sequence = new List<Record>();
+		public static int Count { get { return s_instance.sequence.Count; } }
+		public static List<Record> Records { get { return s_instance.sequence; } }
+        private static Dictionary<int, Record> idDict = new Dictionary<int, Record>();
+		public static Record FindConfigByid(int id)
+		{
+			try
+			{
+				return idDict[id];
+			}
+			catch
+			{
+				return null;
+			}
+		}
+        public static void Load(string data)
+        {
+            s_instance = JsonConvert.DeserializeObject<CardAttrConfig>(data);
+            for (var index = 0; index < s_instance.sequence.Count; index++) {
+            
+				var item = s_instance.sequence[index];
+	            
+	            idDict[item.id] = item;
+            }
+        }
+	}
+}

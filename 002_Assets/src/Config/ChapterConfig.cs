@@ -1,0 +1,48 @@
+namespace Config
+{
+	using System.Collections.Generic;
+	using Newtonsoft.Json;
+	using Simplified;
+	public class ChapterConfig: ConfigBase
+	{
+        private static ChapterConfig s_instance;
+        public class Record
+        {
+			public int id;
+			public string chapter;
+			public string name;
+			public int background;
+			public int level_bg;
+			public int kiss;
+			public string position;
+			public List<int> scene;
+			public int unlcok;
+        }
+        [JsonProperty("sequence")]
+        private List<Record> sequence = new List<Record>();
+		public static int Count { get { return s_instance.sequence.Count; } }
+		public static List<Record> Records { get { return s_instance.sequence; } }
+        private static Dictionary<int, Record> idDict = new Dictionary<int, Record>();
+		public static Record FindConfigByid(int id)
+		{
+			try
+			{
+				return idDict[id];
+			}
+			catch
+			{
+				return null;
+			}
+		}
+        public static void Load(string data)
+        {
+            s_instance = JsonConvert.DeserializeObject<ChapterConfig>(data);
+            for (var index = 0; index < s_instance.sequence.Count; index++) {
+            
+				var item = s_instance.sequence[index];
+	            
+	            idDict[item.id] = item;
+            }
+        }
+	}
+}

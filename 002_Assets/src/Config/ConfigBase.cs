@@ -1,0 +1,6 @@
+namespace Config
+{
+    public class ConfigBase
+    {
+    }
+}

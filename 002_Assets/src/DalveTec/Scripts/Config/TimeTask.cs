@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Newtonsoft.Json;
+
+namespace Config
+{
+    public class TimeTaskConfig : ConfigBase
+    {
+        private static TimeTaskConfig s_instance;
+
+        [JsonProperty("sequence")]
+        private List<Record> sequence = new List<Record>();
+
+        public class Record
+        {
+            public int id;
+            public int reward;
+            public List<int> time;
+            public TimeTaskConfig_Condition unlock;
+        }
+
+        private static Dictionary<int, Record> idDict = new Dictionary<int, Record>();
+        public static int Count { get { return s_instance.sequence.Count; } }
+        public static List<Record> Records { get { return s_instance.sequence; } }
+
+        public static Record FindConfigByid(int id)
+        {
+            try
+            {
+                return idDict[id];
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+        
+        public static void Load(string data)
+        {
+            s_instance = JsonConvert.DeserializeObject<TimeTaskConfig>(data);
+            for (int i = 0; i < s_instance.sequence.Count; ++i)
+            {
+                var record = s_instance.sequence[i];
+                idDict[record.id] = record;
+
+            }
+        }
+    }
+
+    public class TimeTaskConfig_Condition : SubConfigBase
+    {
+        public int type;
+        public string param1;
+        public int param2;
+    }
+
+    public class TimeTaskConfig_time : SubConfigBase
+    {
+        public int time;
+        public int vit;
+        public int type;
+        public string param1;
+        public int param2;
+    }
+}

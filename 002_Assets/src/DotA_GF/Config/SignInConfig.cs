@@ -1,0 +1,46 @@
+using Newtonsoft.Json;
+using System.Collections.Generic;
+namespace Config
+{
+    public class SignInConfig : ConfigBase
+    {
+        private static SignInConfig s_instance;
+        [JsonProperty("sequence")]
+        private List<Record> sequence = new List<Record>();
+
+        public class Record
+        {
+            public int id;
+            public int desc;
+            public int round;
+            public int next_round;
+            public int reward;
+        }
+
+        private static Dictionary<int, Record> idDict = new Dictionary<int, Record>();
+        public static int Count { get { return s_instance.sequence.Count; } }
+        public static List<Record> Records { get { return s_instance.sequence; } }
+
+        public static Record FindConfigByid(int id)
+        {
+            try
+            {
+                return idDict[id];
+            }
+            catch (System.Exception)
+            {
+                return null;
+            }
+        }
+        public static void Load(string data)
+        {
+            s_instance = JsonConvert.DeserializeObject<SignInConfig>(data);
+            for (int i = 0; i < s_instance.sequence.Count; ++i)
+            {
+                var record = s_instance.sequence[i];
+                idDict[record.id] = record;
+
+            }
+        }
+    }
+}

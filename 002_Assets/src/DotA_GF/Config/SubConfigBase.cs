@@ -1,0 +1,7 @@
+using Newtonsoft.Json;
+namespace Config
+{
+    public class SubConfigBase
+    {
+    }
+}

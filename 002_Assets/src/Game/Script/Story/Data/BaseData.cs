@@ -1,0 +1,7 @@
+namespace DalveTec.Data
+{
+    public abstract class BaseData
+    {
+        public abstract void Clear();
+    }
+}

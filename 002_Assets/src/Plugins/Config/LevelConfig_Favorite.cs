@@ -1,0 +1,8 @@
+namespace Config
+{
+	public class LevelConfig_Favorite : SubConfigBase
+	{
+		public int favoriteA;
+		public int favoriteB;
+	}
+}
