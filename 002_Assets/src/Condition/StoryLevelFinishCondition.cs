@@ -3,7 +3,7 @@ using GameFramework.Event;
 using GarviRio;
 using UnityEngine;
 using DalveTec.Events;
-using DalveTec.UI.UIPlot;
+using static DalveTec.UI.UIPlot;
 
 namespace DalveTec.Conditions
 {

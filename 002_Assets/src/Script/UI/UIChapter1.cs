@@ -6,7 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.UIListener;
+using static UnityEngine.UI.UIListener;
 using DalveTec.CustomData;
 using DalveTec.Data;
 using DalveTec.Events;
@@ -34,7 +34,7 @@ namespace DalveTec.UI
         private int m_contentHight;
         private List<Chapter1Item> m_chapter1Items=new List<Chapter1Item>();
         public bool m_isClick = true;
-        protected override void OnInit(object userData)
+        protected internal override void OnInit(object userData)
         {
             base.OnInit(userData);
             m_rectContent.pivot = Vector2.up;
@@ -46,7 +46,7 @@ namespace DalveTec.UI
             m_prefabChapter1Item.transform.RectTransform().SetAnchorAndStayPosition(Vector2.up, Vector2.one);
             m_prefabChapter1Item.transform.RectTransform().SetPivotAndStayPosition(Vector2.up);
         }
-        protected override void OnOpen(object userData)
+        protected internal override void OnOpen(object userData)
         {
             base.OnOpen(userData);
             GameEntry.Event.Subscribe(UIChapterItemClickEventArgs.EventID, OnContentHightChangeCallback);
@@ -65,7 +65,7 @@ namespace DalveTec.UI
             m_rectContent.sizeDelta = new Vector2(0, m_contentHight);
             m_rectContent.anchoredPosition = Vector2.zero;
         }
-        protected override void OnClose(object userData)
+        protected internal override void OnClose(object userData)
         {
             base.OnClose(userData);
             GameEntry.Event.Unsubscribe(UIChapterItemClickEventArgs.EventID, OnContentHightChangeCallback);

@@ -4,7 +4,7 @@ using GarviRio;
 using UnityEngine;
 using DalveTec.DataComponent;
 using DalveTec.Events;
-using DalveTec.UI.UIStart;
+using static DalveTec.UI.UIStart;
 namespace DalveTec.Data
 {
     public class UserData : BaseData

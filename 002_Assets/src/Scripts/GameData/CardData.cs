@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using GarviRio;
-using DalveTec.Config;
+using Config;
 using DalveTec.Events;
 
 namespace DalveTec.Data

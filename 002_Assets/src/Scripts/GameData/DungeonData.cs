@@ -7,8 +7,8 @@ namespace DalveTec.Data
     public class DungeonData : BaseData
     {
         private Dictionary<int, LevelInfo> m_levelInfoDic;
-        public Dictionary<int, DalveTec.Config.DungeonConfig.Record> CurrentChapterConfig { get; private set; }
-        public Dictionary<int, DalveTec.Config.LevelConfig.Record> CurrentDungeonConfig { get; private set; }
+        public Dictionary<int, Config.DungeonConfig.Record> CurrentChapterConfig { get; private set; }
+        public Dictionary<int, Config.LevelConfig.Record> CurrentDungeonConfig { get; private set; }
         public int NewestLevelID { get; private set; }
 
         public Dictionary<int, LevelInfo> CurrentDungeonInfo { get; private set; }

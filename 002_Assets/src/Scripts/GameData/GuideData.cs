@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using GarviRio;
-using DalveTec.Config;
+using Config;
 using DalveTec.Events;
 using DalveTec.User;
 
@@ -47,7 +47,7 @@ namespace DalveTec.Data
             }
         }
 
-        internal DalveTec.Config.GuideConfig.Record GetCurGuideConfig()
+        internal Config.GuideConfig.Record GetCurGuideConfig()
         {
             return m_record;
         }

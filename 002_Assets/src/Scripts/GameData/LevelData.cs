@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using GarviRio;
-using DalveTec.Config;
+using Config;
 using DalveTec.Events;
 
 namespace DalveTec.Data

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using GarviRio;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using DalveTec.Config;
+using Config;
 using ProcedureOwner = GameFramework.Fsm.IFsm<GameFramework.Procedure.IProcedureManager>;
 
 namespace DalveTec.Procedures

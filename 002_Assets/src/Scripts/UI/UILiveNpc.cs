@@ -112,7 +112,7 @@ namespace DalveTec.UI
 
         float m_offset = 40;
 
-        protected override void OnInit(object userData)
+        protected internal override void OnInit(object userData)
         {
             base.OnInit(userData);
 
@@ -163,7 +163,7 @@ namespace DalveTec.UI
             m_gridLayoutGroupItem.m_gridLayoutGroup.spacing = new Vector2(30, 30);
         }
 
-        protected override void OnOpen(object userData)
+        protected internal override void OnOpen(object userData)
         {
             base.OnOpen(userData);
 
@@ -209,7 +209,7 @@ namespace DalveTec.UI
             });
         }
 
-        protected override void OnOpened(object userData)
+        protected internal override void OnOpened(object userData)
         {
             base.OnOpened(userData);
 
@@ -235,7 +235,7 @@ namespace DalveTec.UI
             }
         }
 
-        protected override void OnClose(object userData)
+        protected internal override void OnClose(object userData)
         {
             base.OnClose(userData);
 

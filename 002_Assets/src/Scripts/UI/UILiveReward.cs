@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using GarviRio;
 using DalveTec.Events;
-using UnityEngine.UI.UIListener;
+using static UnityEngine.UI.UIListener;
 using DalveTec.Data;
 using Config;
 using DalveTec.UI.Public;

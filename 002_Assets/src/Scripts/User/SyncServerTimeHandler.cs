@@ -4,7 +4,7 @@ using GameFramework.Net;
 using GarviRio;
 using GameFramework.Resource;
 using UnityEngine;
-using DalveTec.Config;
+using Config;
 
 namespace DalveTec.User
 {

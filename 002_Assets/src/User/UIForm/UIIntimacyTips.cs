@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using DalveTec.Config;
+using Config;
 using DalveTec.Data;
 using DalveTec.Language;
 using DalveTec.UI.Common.Public;

@@ -9,7 +9,7 @@ using GameFramework.Sound;
 using GameFramework;
 using DalveTec;
 using DalveTec.Data;
-using DalveTec.Config;
+using Config;
 using DalveTec.Events;
 using DalveTec.Language;
 using DalveTec.Social;

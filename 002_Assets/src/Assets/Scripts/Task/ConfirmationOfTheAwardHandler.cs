@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using DalveTec.Social;
 using DalveTec.Data;
 using DalveTec.UI.Common.Public;
-using DalveTec.UI.UIlotteryCard;
+using static DalveTec.UI.UIlotteryCard;
 
 namespace DalveTec.Task
 {

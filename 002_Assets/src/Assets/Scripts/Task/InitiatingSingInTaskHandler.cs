@@ -11,7 +11,7 @@ using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 using System.Collections.Generic;
 using DalveTec.Data;
 using System;
-using DalveTec.UI.UIlotteryCard;
+using static DalveTec.UI.UIlotteryCard;
 using DalveTec.Language;
 using DalveTec.UI.Common.Public;
 using Config;

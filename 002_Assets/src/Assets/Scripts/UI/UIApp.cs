@@ -8,7 +8,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using DalveTec.Config;
+using Config;
 using DalveTec.CustomData;
 using DalveTec.Data;
 using DalveTec.Events;

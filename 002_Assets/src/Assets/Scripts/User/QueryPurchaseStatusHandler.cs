@@ -12,7 +12,7 @@ using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 using DalveTec.UI.Common.Public;
 using DalveTec.Language;
 using DalveTec.Data;
-using DalveTec.UI.UIlotteryCard;
+using static DalveTec.UI.UIlotteryCard;
 using Config;
 
 namespace DalveTec.User

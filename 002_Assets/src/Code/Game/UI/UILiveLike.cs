@@ -111,9 +111,9 @@ namespace DalveTec.UI
                 item.transform.SetParent(m_likeItemPrefab.transform.parent);
                 item.transform.localScale = Vector3.one;
                 item.transform.localPosition = m_likeItemPrefab.transform.localPosition;
-                item.RectTransform().SetAnchorAndStayPosition(new Vector2(0, 0.5f), new Vector2(0, 0.5f));
+                item.transform.RectTransform().SetAnchorAndStayPosition(new Vector2(0, 0.5f), new Vector2(0, 0.5f));
                 float _width = star[i] * m_imgRed.rectTransform.rect.width - 23;
-                item.RectTransform().anchoredPosition = new Vector2(_width, item.RectTransform().anchoredPosition.y);
+                item.transform.RectTransform().anchoredPosition = new Vector2(_width, item.transform.RectTransform().anchoredPosition.y);
                 item.Init(star[i],scales[i], OnShowReward(i), OnHideReward);
                 item.SetData(info.historyStar > i, m_param != null && !(m_param.m_curLiveType == UILiveType.dungeon));
                 m_likeItems.Add(item);

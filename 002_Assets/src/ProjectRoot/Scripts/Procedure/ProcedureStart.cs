@@ -3,7 +3,7 @@ using GameFramework.Procedure;
 using UnityEngine;
 using GarviRio;
 using DalveTec.UI;
-using DalveTec.Config;
+using Config;
 using DalveTec.Data;
 using DalveTec.Events;
 using DalveTec.UI.Common.Public;

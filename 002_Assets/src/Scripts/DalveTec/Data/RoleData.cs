@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using DalveTec.Events;
-using DalveTec.Config;
+using Config;
 using GarviRio;
 using GarviRio.Manager.Data;
 using DalveTec.UI.Common.Public;

@@ -5,7 +5,7 @@ using UnityEngine;
 using DalveTec.CustomData;
 using DalveTec.Events;
 using DalveTec.Story.Newsfeed;
-using DalveTec.Config;
+using Config;
 using UnityEngine.Events;
 using DalveTec.Social;
 

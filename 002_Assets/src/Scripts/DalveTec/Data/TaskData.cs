@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using DalveTec.Events;
-using DalveTec.Config;
+using Config;
 using GarviRio;
 using GarviRio.Manager.Data;
 using DalveTec.Task;
@@ -70,7 +70,7 @@ namespace DalveTec.Data
             }
         }
 
-        private void AddTask(DalveTec.Task.TaskState taskState)
+        private void AddTask(DalveTec.TaskState taskState)
         {
             TaskState state;
             if (m_tasks.TryGetValue(taskState.id, out state))

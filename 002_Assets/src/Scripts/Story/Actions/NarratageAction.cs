@@ -3,7 +3,7 @@ using GameFramework.Event;
 using HutongGames.PlayMaker;
 using GarviRio;
 using TGame;
-using DalveTec.Config;
+using Config;
 using DalveTec.Events;
 using DalveTec.Events.StoryActions;
 using DalveTec.Language;

@@ -6,7 +6,7 @@ using TGame;
 using DalveTec.Events;
 using DalveTec.Language;
 using UnityEngine;
-using DalveTec.Config;
+using Config;
 
 namespace DalveTec.Story.Actions
 {

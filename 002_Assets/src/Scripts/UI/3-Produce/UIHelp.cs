@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
+using GameFramework.Event;
 using Config;
 using cfg;
 using DalveTec.Cmd;
@@ -78,7 +79,7 @@ namespace DalveTec.UI
         {
         }
 
-        protected override void OnInit(object userData)
+        protected internal override void OnInit(object userData)
         {
             base.OnInit(userData);
             m_imgBg.raycastTarget = true;
@@ -103,7 +104,7 @@ namespace DalveTec.UI
             m_camera = m_canvas.worldCamera;
         }
 
-        protected override void OnOpen(object userData)
+        protected internal override void OnOpen(object userData)
         {
             base.OnOpen(userData);
             GarviRio.GameEntry.Event.Subscribe(OpenUIFormEventArgs.EventId,
@@ -117,7 +118,7 @@ namespace DalveTec.UI
             Debug.Log("打开引导界面".RichColor("red"));
         }
 
-        protected override void OnClose(object userData)
+        protected internal override void OnClose(object userData)
         {
             base.OnClose(userData);
 
@@ -132,7 +133,7 @@ namespace DalveTec.UI
             }
         }
 
-        protected override void OnUpdate(float elapseSeconds, float realElapseSeconds)
+        protected internal override void OnUpdate(float elapseSeconds, float realElapseSeconds)
         {
             base.OnUpdate(elapseSeconds, realElapseSeconds);
 

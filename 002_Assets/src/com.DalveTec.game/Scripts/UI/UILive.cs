@@ -6,7 +6,7 @@ using System.Collections;
 using DalveTec.Language;
 using DG.Tweening;
 using TGame;
-using DalveTec.Config;
+using Config;
 using DalveTec.Data;
 using DalveTec.Events;
 using GarviRio;

@@ -18,6 +18,7 @@ namespace DalveTec.Language
         }
 
         public static Langauage CurrentLanguage { get; } = Langauage.eng;
+        public static string GetLanguage(string id, params object[] param) => GetLanguage(id, true, param);
         public static string GetLanguage(string id, bool showErrorIfNotFound = true, params object[] param)
         {
             if (!string.IsNullOrEmpty(id)) id = id.Trim();

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityEngine.UI.UIListener;
+using static UnityEngine.UI.UIListener;
 using DalveTec;
 using DalveTec.Conditions;
 using DalveTec.Data;

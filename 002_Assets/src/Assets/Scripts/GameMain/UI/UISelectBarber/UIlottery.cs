@@ -67,7 +67,7 @@ namespace DalveTec.UI
         private Config.MemoryConfig.Record m_lotteryMemoryConfig;
         private DalveTec.Data.UserData m_userProfile;
 
-        protected override void OnInit(object userData)
+        protected internal override void OnInit(object userData)
         {
             base.OnInit(userData);
 
@@ -98,19 +98,19 @@ namespace DalveTec.UI
             };
         }
 
-        protected override void OnOpen(object userData)
+        protected internal override void OnOpen(object userData)
         {
             base.OnOpen(userData);
             OnRsigerEvent();
             RefreshDrawCard();
         }
 
-        protected override void OnResume()
+        protected internal override void OnResume()
         {
             base.OnResume();
         }
 
-        protected override void OnOpened(object userData)
+        protected internal override void OnOpened(object userData)
         {
             base.OnOpened(userData);
 
@@ -497,7 +497,7 @@ namespace DalveTec.UI
             RefreshFreeTime();
         }
 
-        protected override void OnUpdate(float elapseSeconds, float realElapseSeconds)
+        protected internal override void OnUpdate(float elapseSeconds, float realElapseSeconds)
         {
             base.OnUpdate(elapseSeconds, realElapseSeconds);
         }
@@ -663,7 +663,7 @@ namespace DalveTec.UI
             m_isBuyIng = false;
         }
 
-        protected override void OnClose(object userData)
+        protected internal override void OnClose(object userData)
         {
             base.OnClose(userData);
 
@@ -685,7 +685,7 @@ namespace DalveTec.UI
             m_isPlayEndEffect = false;
         }
 
-        protected override void OnDestroy()
+        protected internal override void OnDestroy()
         {
             base.OnDestroy();
 

@@ -62,7 +62,7 @@ namespace DalveTec.UI
 
         private void OnReadyCallback()
         {
-            if (m_param.m_curLiveType == LiveCategories.COMPLETE)
+            if (m_param.m_curLiveType == UILiveType.level)
             {
                 //检查上一关是否通关
                 var preLevel = GameEntry.Data.GetData<LevelData>().FindPreviousLevel(m_levelConfig.id);

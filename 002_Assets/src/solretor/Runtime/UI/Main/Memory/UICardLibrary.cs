@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using DalveTec.Config;
+using Config;
 using GarviRio;
 
 using GameFramework;

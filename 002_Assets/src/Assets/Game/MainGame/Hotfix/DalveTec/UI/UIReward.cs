@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityGameFramework.Runtime;
-using DalveTec.Config;
+using Config;
 using DalveTec.CustomData;
 using DalveTec.Data;
 using DalveTec.Events;

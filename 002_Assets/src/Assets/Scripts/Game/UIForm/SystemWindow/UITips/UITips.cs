@@ -5,7 +5,7 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using DalveTec.Common;
-using DalveTec.Common.Config;
+using Config;
 using DalveTec.Data;
 using DalveTec.Language;
 using DalveTec.UI.Common;
@@ -94,7 +94,7 @@ namespace DalveTec.UI
                         RoleInfo oldinfo = roleData.FindRoleInfoByRoleId(1);
                         RoleInfo newInfo = roleData.FindRoleInfoByRoleId(1);
                         newInfo.favorData.grade++;
-                        RoleInfoGroup roleInfoGroup = new RoleInfoGroup(oldinfo, newInfo);
+                        RoleInfoGroup roleInfoGroup = new RoleInfoGroup(oldinfo, newInfo, 1);
                         body = roleInfoGroup;
                         GameNotice.Instance.AddNotice(noticeType, body);
                         break;

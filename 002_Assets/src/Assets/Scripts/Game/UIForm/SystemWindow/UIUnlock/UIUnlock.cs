@@ -6,8 +6,8 @@ using GarviRio;
 using UnityEngine;
 using UnityEngine.UI;
 using DalveTec.Common;
-using DalveTec.Common.Config;
-using DalveTec.Config;
+using Config;
+using Config;
 using DalveTec.Language;
 using DalveTec.UI.Common.Public;
 

@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using DG.Tweening;
 using GameFramework.UI;
 using UnityEngine;
+using GarviRio;
 using UnityEngine.UI;
 using DalveTec.Common;
-using DalveTec.Config;
+using Config;
 using DalveTec.Language;
 
 namespace DalveTec.UI

@@ -1,6 +1,7 @@
 using DG.Tweening;
 using GameFramework.UI;
 using UnityEngine;
+using GarviRio;
 using UnityEngine.UI;
 using DalveTec.Common;
 

@@ -6,6 +6,7 @@ using DalveTec.Account;
 using DalveTec.UI.Common.Public;
 
 using UnityEngine;
+using GarviRio;
 using DalveTec.Language;
 
 namespace DalveTec.UI

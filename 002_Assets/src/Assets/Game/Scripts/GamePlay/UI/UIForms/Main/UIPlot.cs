@@ -9,7 +9,7 @@ using GarviRio;
 using TGame.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using DalveTec.Config;
+using Config;
 using DalveTec.CustomData;
 using DalveTec.Data;
 using DalveTec.Events;

@@ -1,5 +1,6 @@
 using GameFramework.Event;
 using UnityEngine;
+using GarviRio;
 using DalveTec.UI;
 
 namespace DalveTec.Events

@@ -1,0 +1,6 @@
+namespace Config
+{
+    public enum DorpWayConfig_Type
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace DalveTec.Events
+{
+    public enum EventNewfeedType
+    {
+        SendNewfeed,
+        LeaveNewfeed,
+    }
+}

@@ -1,0 +1,8 @@
+namespace DalveTec.Story.Newsfeed
+{
+    public enum CommentsType
+    {
+        Leave,
+        ReplyComments,
+    }
+}

@@ -1,0 +1,9 @@
+namespace DalveTec.Story.Newsfeed
+{
+    public enum NewsfeedType
+    {
+        Txt,
+        Image,
+        ImageTxt,
+    }
+}

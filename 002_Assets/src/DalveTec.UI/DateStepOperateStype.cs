@@ -1,0 +1,8 @@
+namespace DalveTec.UI
+{
+    public enum DateStepOperateStype
+    {
+        Buy,
+        Play,
+    }
+}

@@ -1,0 +1,8 @@
+namespace DalveTec.UI
+{
+    public enum OpenUIType
+    {
+        Answer,
+        Lightalk,
+    }
+}

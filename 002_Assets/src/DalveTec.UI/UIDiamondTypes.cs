@@ -1,0 +1,17 @@
+namespace DalveTec.UI
+{
+    public enum UIDiamondItem
+    {
+        Gold,
+        Diamond,
+        Vit,
+        DungeonVit,
+    }
+
+    public enum UIDiamondDirection
+    {
+        Down,
+        Left,
+        TopRight,
+    }
+}

@@ -1,0 +1,8 @@
+namespace DalveTec.UI
+{
+    public enum UILiveType
+    {
+        level,
+        dungeon,
+    }
+}

@@ -1,0 +1,8 @@
+namespace DalveTec
+{
+    public enum DateStageState
+    {
+        doing = 0,
+        finished = 1,
+    }
+}

@@ -1,0 +1,8 @@
+namespace DalveTec
+{
+    public enum DialogState
+    {
+        None = 0,
+        finish = 1,
+    }
+}

@@ -1,0 +1,8 @@
+namespace DalveTec
+{
+    public enum GameBoolenState
+    {
+        invalid = 0,
+        active = 1,
+    }
+}

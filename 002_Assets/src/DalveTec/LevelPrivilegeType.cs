@@ -1,0 +1,6 @@
+namespace DalveTec
+{
+    public enum LevelPrivilegeType
+    {
+    }
+}

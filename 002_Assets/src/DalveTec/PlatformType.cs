@@ -1,0 +1,7 @@
+namespace DalveTec
+{
+    public enum PlatformType
+    {
+        App = 0,
+    }
+}

@@ -1,0 +1,8 @@
+namespace DalveTec
+{
+    public enum RewardState
+    {
+        waitReceived = 1,
+        finish = 2,
+    }
+}

@@ -1,0 +1,113 @@
+// Stand-in for the game's web service (action clientWebData) and game server (one URL per request
+// class): an HttpListener on 127.0.0.1 that answers from answers/<URL>.json. It keeps no game rules.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public class Server : IDisposable
+    {
+        private readonly HttpListener m_listener = new HttpListener();
+        private readonly string m_answers;
+        private readonly HashSet<string> m_createdGuids = new HashSet<string>();
+
+        public int Port { get; }
+        public string Url => $"http://127.0.0.1:{Port}/";
+
+        public Server(int port, string answersFolder)
+        {
+            Port = port;
+            m_answers = answersFolder;
+            m_listener.Prefixes.Add(Url);
+        }
+
+        public void Start()
+        {
+            m_listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        public void Dispose()
+        {
+            m_listener.Close();
+        }
+
+        private void Serve()
+        {
+            while (m_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = m_listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                string answer;
+                lock (m_createdGuids)
+                {
+                    answer = Answer(context.Request.Url.AbsolutePath.Trim('/'), body);
+                }
+                byte[] bytes = Encoding.UTF8.GetBytes(answer);
+                context.Response.ContentType = "application/json";
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+        }
+
+        public string Answer(string url, string body)
+        {
+            JObject request = string.IsNullOrEmpty(body) ? new JObject() : JObject.Parse(body);
+            if ((string)request["action"] == "clientWebData")
+            {
+                JObject web = Load("clientWebData");
+                foreach (JObject server in web["data"]["gameServerList"])
+                {
+                    server["url"] = Url;
+                }
+                return web.ToString();
+            }
+
+            JObject data = Load(url);
+            if (data == null)
+            {
+                return new JObject { ["errno"] = 404, ["errmsg"] = "unknown url " + url, ["data"] = null }.ToString();
+            }
+            if (url == "account/create")
+            {
+                m_createdGuids.Add((string)request["guid"]);
+            }
+            if (url == "account/login1" && !m_createdGuids.Contains((string)request["guid"]))
+            {
+                data["err"] = new JObject { ["errno"] = -1, ["msg"] = "no player" };
+            }
+            data["request"] = request;
+            return new JObject { ["errno"] = 0, ["errmsg"] = "", ["data"] = data }.ToString();
+        }
+
+        private JObject Load(string url)
+        {
+            string path = Path.Combine(m_answers, url + ".json");
+            return File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : null;
+        }
+
+        public static void Main(string[] args)
+        {
+            int port = args.Length > 0 ? int.Parse(args[0]) : 8080;
+            using (var server = new Server(port, Path.Combine(AppContext.BaseDirectory, "answers")))
+            {
+                server.Start();
+                Console.WriteLine($"Game server stand-in on {server.Url}; Ctrl+C to stop");
+                Thread.Sleep(Timeout.Infinite);
+            }
+        }
+    }
+}
