@@ -1,8 +1,10 @@
 // Stand-in for the game's web service (action clientWebData) and game server (one URL per request
-// class): an HttpListener on 127.0.0.1 that answers from answers/<URL>.json. It keeps no game rules.
+// class): an HttpListener on 127.0.0.1 that answers from answers/<URL>.json, where "$now" is the time
+// and "$request.<field>" a field of the request. It keeps no game rules.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -89,14 +91,28 @@ namespace GameServer
             {
                 data["err"] = new JObject { ["errno"] = -1, ["msg"] = "no player" };
             }
+            foreach (JValue value in data.Descendants().OfType<JValue>().ToList())
+            {
+                string text = value.Value as string;
+                if (text != null && text.StartsWith("$request."))
+                {
+                    value.Replace(request[text.Substring("$request.".Length)] ?? JValue.CreateNull());
+                }
+            }
             data["request"] = request;
             return new JObject { ["errno"] = 0, ["errmsg"] = "", ["data"] = data }.ToString();
         }
 
+        /// <summary>The answer file, with each "$now" replaced by the current time in milliseconds.</summary>
         private JObject Load(string url)
         {
             string path = Path.Combine(m_answers, url + ".json");
-            return File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : null;
+            if (!File.Exists(path))
+            {
+                return null;
+            }
+            string now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString();
+            return JObject.Parse(File.ReadAllText(path).Replace("\"$now\"", now));
         }
 
         public static void Main(string[] args)

@@ -391,7 +391,21 @@ namespace UnityEngine.UI
 
         public Graphic placeholder
         {
-            get => m_placeholder;
+            // The inspector reference: without one, the child named Placeholder, as Unity's InputField is made.
+            get
+            {
+                if (m_placeholder == null)
+                {
+                    for (int i = 0; i < transform.childCount; i++)
+                    {
+                        if (transform.GetChild(i).name == "Placeholder")
+                        {
+                            m_placeholder = transform.GetChild(i).GetComponent<Graphic>();
+                        }
+                    }
+                }
+                return m_placeholder;
+            }
             set => m_placeholder = value;
         }
 

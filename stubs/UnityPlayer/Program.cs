@@ -179,26 +179,34 @@ namespace UnityPlayer
             UIForm form = GameEntry.UI.GetAllLoadedUIForms().LastOrDefault(f => FormName(f) == names[0]);
             if (form == null) return null;
             Transform node = form.transform;
-            foreach (string name in names.Skip(1))
+            foreach (string step in names.Skip(1))
             {
-                node = FindDescendant(node, name);
-                if (node == null) return null;
+                // name[i]: the i-th active object of that name below, in order
+                string name = step;
+                int index = 0;
+                int bracket = step.IndexOf('[');
+                if (bracket > 0 && step.EndsWith("]"))
+                {
+                    name = step.Substring(0, bracket);
+                    index = int.Parse(step.Substring(bracket + 1, step.Length - bracket - 2));
+                }
+                var found = new System.Collections.Generic.List<Transform>();
+                Collect(node, name, found);
+                if (index >= found.Count) return null;
+                node = found[index];
             }
             return node.gameObject;
         }
 
-        private static Transform FindDescendant(Transform node, string name)
+        private static void Collect(Transform node, string name, System.Collections.Generic.List<Transform> found)
         {
             for (int i = 0; i < node.childCount; i++)
             {
-                if (node.GetChild(i).name == name) return node.GetChild(i);
+                Transform child = node.GetChild(i);
+                if (!child.gameObject.activeSelf) continue;
+                if (child.name == name) found.Add(child);
+                Collect(child, name, found);
             }
-            for (int i = 0; i < node.childCount; i++)
-            {
-                Transform found = FindDescendant(node.GetChild(i), name);
-                if (found != null) return found;
-            }
-            return null;
         }
     }
 }

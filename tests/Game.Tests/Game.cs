@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
 using GarviRio;
@@ -50,6 +51,20 @@ namespace Game.Tests
             {
                 Host.Step(FrameTime);
             }
+        }
+
+        /// <summary>Signs in from the Start screen as a player the server already knows, up to the hub.</summary>
+        public void EnterHub()
+        {
+            StepUntil(() => GameEntry.Procedure.CurrentProcedure is DalveTec.Procedures.ProcedureStart && Form<DalveTec.UI.UIStart>() != null
+                && Form<DalveTec.UI.UIStart>().m_txtServerCode.text != "", "the Start screen");
+            using (var http = new HttpClient())
+            {
+                string body = "{\"guid\":\"" + SZSDKInit.SDK_LOGIN_DATA.guid + "\"}";
+                http.PostAsync(Server.Url + "account/create", new StringContent(body)).Result.EnsureSuccessStatusCode();
+            }
+            Touch("click", "UIStart/img_basemap");
+            StepUntil(() => GameEntry.Procedure.CurrentProcedure is DalveTec.Procedures.ProcedureMain && Form<DalveTec.UI.UIHome>() != null, "the hub", 60);
         }
 
         public string Touch(string action, string path, string input = "")
