@@ -1,6 +1,9 @@
 // Stand-in for the game's web service (action clientWebData) and game server (one URL per request
 // class): an HttpListener on 127.0.0.1 that answers from answers/<URL>.json, where "$now" is the time
-// and "$request.<field>" a field of the request. It keeps no game rules.
+// and "$request.<field>" a field of the request; a file {"$answerBy":"<field>","<value>":{...},...} answers
+// the record named by that request field's value (a record may answer by another field the same way); a field named
+// "<URL>.<field>" (here and in "$request.") is one of the last request sent to that URL; a test may set
+// Answers[<URL>] in place of a file. It keeps no game rules.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +20,7 @@ namespace GameServer
         private readonly HttpListener m_listener = new HttpListener();
         private readonly string m_answers;
         private readonly HashSet<string> m_createdGuids = new HashSet<string>();
+        private readonly Dictionary<string, JObject> m_lastRequests = new Dictionary<string, JObject>();
 
         public int Port { get; }
         public string Url => $"http://127.0.0.1:{Port}/";
@@ -59,9 +63,17 @@ namespace GameServer
                     answer = Answer(context.Request.Url.AbsolutePath.Trim('/'), body);
                 }
                 byte[] bytes = Encoding.UTF8.GetBytes(answer);
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
+                try
+                {
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+                catch (Exception) when (!m_listener.IsListening)
+                {
+                    // stopped while answering: the client is gone
+                    return;
+                }
             }
         }
 
@@ -83,6 +95,11 @@ namespace GameServer
             {
                 return new JObject { ["errno"] = 404, ["errmsg"] = "unknown url " + url, ["data"] = null }.ToString();
             }
+            for (string answerBy = (string)data["$answerBy"]; answerBy != null; answerBy = (string)data["$answerBy"])
+            {
+                data = (JObject)data[(string)Field(request, answerBy) ?? ""] ?? new JObject();
+            }
+            m_lastRequests[url] = request;
             if (url == "account/create")
             {
                 m_createdGuids.Add((string)request["guid"]);
@@ -96,23 +113,38 @@ namespace GameServer
                 string text = value.Value as string;
                 if (text != null && text.StartsWith("$request."))
                 {
-                    value.Replace(request[text.Substring("$request.".Length)] ?? JValue.CreateNull());
+                    value.Replace(Field(request, text.Substring("$request.".Length)) ?? JValue.CreateNull());
                 }
             }
             data["request"] = request;
             return new JObject { ["errno"] = 0, ["errmsg"] = "", ["data"] = data }.ToString();
         }
 
+        /// <summary>A field of the request, or of the last request sent to URL for a name "URL.field".</summary>
+        private JToken Field(JObject request, string name)
+        {
+            int dot = name.LastIndexOf('.');
+            if (name.IndexOf('/') < 0 || dot < 0)
+            {
+                return request[name];
+            }
+            m_lastRequests.TryGetValue(name.Substring(0, dot), out JObject last);
+            return last?[name.Substring(dot + 1)];
+        }
+
+        /// <summary>Answers set while running (a test's server state), read in place of the file of the same URL.</summary>
+        public System.Collections.Concurrent.ConcurrentDictionary<string, string> Answers { get; } = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
+
         /// <summary>The answer file, with each "$now" replaced by the current time in milliseconds.</summary>
         private JObject Load(string url)
         {
             string path = Path.Combine(m_answers, url + ".json");
-            if (!File.Exists(path))
+            if (!Answers.TryGetValue(url, out string text) && !File.Exists(path))
             {
                 return null;
             }
             string now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString();
-            return JObject.Parse(File.ReadAllText(path).Replace("\"$now\"", now));
+            return JObject.Parse((text ?? File.ReadAllText(path)).Replace("\"$now\"", now));
         }
 
         public static void Main(string[] args)

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine (Unity engine): reads the plain layout files that replace Unity prefabs into a GameObject
 // hierarchy that is not part of the live scene (no messages run on it until it is Instantiated).
 //
-// One line a GameObject, two spaces of indent a level, "name: Component Component(args) ...". Blank lines and lines
+// One line a GameObject, two spaces of indent a level, "name: Component Component(args) ..." (the name is kept as written
+// up to ": ", trailing spaces included, as Unity names may hold them). Blank lines and lines
 // starting with '#' are ignored; the first line is the root; a line ending with " [inactive]" makes an inactive object.
 // Args: Animation(Clip 0.5 EventMethod, Other 1.2), Text(initial text), Toggle(on); other components ignore them.
 using System;
@@ -50,7 +51,7 @@ namespace UnityEngine
                     name = content.Substring(0, content.Length - 1);
                 }
 
-                var go = new GameObject(name.Trim(), false);
+                var go = new GameObject(name, false);
                 if (root == null)
                 {
                     root = go;

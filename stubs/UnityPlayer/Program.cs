@@ -22,13 +22,26 @@ namespace UnityPlayer
         {
             string server = "http://127.0.0.1:8080/";
             string data = Launcher.FindDataRoot();
+            string script = null;
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 if (args[i] == "--server") server = args[i + 1];
                 else if (args[i] == "--data") data = args[i + 1];
+                else if (args[i] == "--script") script = args[i + 1];
             }
 
             Launcher.Launch(server, data);
+            if (script != null)
+            {
+                // a scene object (a rendered one) holding the named MonoBehaviour of the game, as a test scene would
+                Type type = typeof(GameEntry).Assembly.GetType(script);
+                if (type == null || !typeof(MonoBehaviour).IsAssignableFrom(type))
+                {
+                    Console.WriteLine($"no MonoBehaviour named {script}");
+                    return 1;
+                }
+                new GameObject(type.Name, typeof(Renderer), type);
+            }
             var commands = new BlockingCollection<string>();
             new Thread(() =>
             {
@@ -86,19 +99,28 @@ namespace UnityPlayer
         {
             text.Append(' ', depth * 2).Append(name);
             Text label = node.GetComponent<Text>();
-            if (label != null && !string.IsNullOrEmpty(label.text))
+            InputField field = node.GetComponent<InputField>();
+            string shown = label != null ? label.text : field != null ? field.text : null;
+            if (!string.IsNullOrEmpty(shown))
             {
-                text.Append(": \"").Append(label.text).Append('"');
+                text.Append(": \"").Append(shown).Append('"');
             }
             text.AppendLine();
             for (int i = 0; i < node.childCount; i++)
             {
                 Transform child = node.GetChild(i);
-                if (child.gameObject.activeSelf)
+                if (child.gameObject.activeSelf && !DrawsNothing(child))
                 {
                     Describe(child, child.name, depth + 1, text);
                 }
             }
+        }
+
+        // A leaf whose Graphics are all disabled (an Image with enabled = false) is not on the screen.
+        private static bool DrawsNothing(Transform node)
+        {
+            Graphic[] graphics = node.GetComponents<Graphic>();
+            return node.childCount == 0 && graphics.Length > 0 && graphics.All(g => !g.enabled);
         }
 
         private static string FormName(UIForm form)
@@ -117,6 +139,12 @@ namespace UnityPlayer
             if (!GameEntry.UI.UIEventEnabled)
             {
                 return "input is disabled";
+            }
+            // a Graphic with raycastTarget off takes no touch: it goes to what lies behind, taken as its parent
+            while (action != "type" && target.transform.parent != null
+                && target.GetComponent<Graphic>() is Graphic graphic && !graphic.raycastTarget)
+            {
+                target = target.transform.parent.gameObject;
             }
             var pointer = new PointerEventData(EventSystem.current) { pointerEnter = target };
             switch (action)

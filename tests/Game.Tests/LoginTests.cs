@@ -113,5 +113,31 @@ namespace Game.Tests
                 }
             }
         }
+
+        [Fact]
+        public void ResponsesGoToTheHandlerOfTheirUrlWithTheirErrorsAndUnknownUrlsToNone()
+        {
+            using (var game = new Game())
+            {
+                game.StepUntil(() => GameEntry.Procedure.CurrentProcedure is ProcedureStart, "ProcedureStart");
+                var received = new System.Collections.Generic.List<DalveTec.CommonEventArgs<DalveTec.GM.CmdResponse>>();
+                GameEntry.Event.Subscribe(DalveTec.CommonEventArgs<DalveTec.GM.CmdResponse>.EventId,
+                    (sender, e) => received.Add((DalveTec.CommonEventArgs<DalveTec.GM.CmdResponse>)e));
+                var helper = new HttpChannelHelper();
+                Assert.Equal("GM/cmd", helper.GetUrl(new DalveTec.GM.CmdRequest()));
+
+                helper.HandleResponse(null, "GM/nothing", "{\"errno\":0}");
+                helper.HandleResponse(null, "GM/cmd", "{\"errno\":0,\"errmsg\":\"\",\"data\":{\"request\":{\"cmd\":\"diamond;1\"}}}");
+                helper.HandleResponse(null, "GM/cmd", "{\"errno\":7,\"errmsg\":\"bad\",\"data\":null}");
+                helper.HandleResponse(null, "GM/cmd", "{\"errno\":0,\"errmsg\":\"\",\"data\":{\"err\":{\"errno\":-1}}}");
+                game.Wait(0.1f);
+
+                Assert.Equal(3, received.Count);
+                Assert.Equal("diamond;1", received[0].data.request.cmd);
+                Assert.False(received[0].HasError());
+                Assert.True(received[1].HasError());
+                Assert.True(received[2].HasError());
+            }
+        }
     }
 }

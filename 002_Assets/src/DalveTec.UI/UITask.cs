@@ -5,6 +5,7 @@ using GameFramework.Event;
 using GarviRio;
 using UnityEngine;
 using UnityEngine.UI;
+using DalveTec.Conditions;
 using DalveTec.Data;
 using DalveTec.Events;
 using DalveTec.Language;
@@ -16,7 +17,7 @@ namespace DalveTec.UI
 {
     /// <summary>
     /// 每日任务（Assets/Prefabs/UI/UITask.prefab）
-    /// 列出 TaskData 中今天的任务（DailyTaskConfig 顺序）：描述、进度、奖励预览；
+    /// 列出 TaskData 中今天的任务（DailyTaskConfig 顺序，满足 show_Condition 的）：描述、进度、奖励预览；
     /// 完成未领取的任务可点领取，发送 Task/confirmationOfTheAward，收到回复和任务状态更新后刷新
     /// </summary>
     public class UITask : UGuiForm
@@ -96,7 +97,7 @@ namespace DalveTec.UI
             for (int i = 0; i < records.Count; i++)
             {
                 TaskState taskState = m_taskData.FindTaskStateById(records[i].id);
-                if (taskState == null)
+                if (taskState == null || !IsShow(records[i]))
                 {
                     continue;
                 }
@@ -121,6 +122,19 @@ namespace DalveTec.UI
                 count++;
             }
             ReleaseTaskItems(count);
+        }
+
+        /// <summary>
+        /// 任务的显示条件（show_Condition）已达成
+        /// </summary>
+        private bool IsShow(DailyTaskConfig.Record record)
+        {
+            if (record.show_Condition == null)
+            {
+                return true;
+            }
+            ConditionInfo info = new ConditionInfo(record.show_Condition.type, record.show_Condition.param1, record.show_Condition.param2);
+            return GameEntry.Condition.IsConditionFinish(new List<ConditionInfo>() { info });
         }
 
         private void LoadPublicItem()

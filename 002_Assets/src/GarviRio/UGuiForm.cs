@@ -56,7 +56,7 @@ namespace GarviRio
         }
 
         /// <summary>
-        /// 被覆盖与关闭同样处理
+        /// 被暂停（被 pauseCoveredUIForm 的界面盖住而隐藏）与关闭同样处理
         /// </summary>
         public class CoverUIFormEventArgs : CloseUIFormEventArgs
         {
@@ -154,6 +154,7 @@ namespace GarviRio
         {
             base.OnPause();
             m_paused = true;
+            GameEntry.Event.Fire(this, new CoverUIFormEventArgs(this));
         }
 
         /// <summary>
@@ -167,12 +168,6 @@ namespace GarviRio
                 m_paused = false;
                 GameEntry.Event.Fire(this, new ResumeUIFormEventArgs(this));
             }
-        }
-
-        protected internal override void OnCover()
-        {
-            base.OnCover();
-            GameEntry.Event.Fire(this, new CoverUIFormEventArgs(this));
         }
 
         protected internal override void OnRefocus(object userData)

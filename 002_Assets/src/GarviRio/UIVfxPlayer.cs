@@ -324,7 +324,8 @@ namespace GarviRio
                     case State.Disappearing:
                         m_timer -= deltaTime;
                         deltaTime = 0f;
-                        if (m_timer > 0f)
+                        // 飞行中的特效到达目标后才结束
+                        if (m_timer > 0f || m_moving)
                         {
                             return;
                         }

@@ -234,6 +234,7 @@ namespace UnityGameFramework.Runtime
         {
             int serialId = ++m_Serial;
             m_Playing.Add(serialId);
+            Debug.Log("sound " + serialId + ": " + soundGroupName + " " + soundAssetName);
             return serialId;
         }
 
