@@ -140,9 +140,9 @@ namespace UnityPlayer
             {
                 return "input is disabled";
             }
-            // a Graphic with raycastTarget off takes no touch: it goes to what lies behind, taken as its parent
+            // a Graphic with raycastTarget off (or disabled) takes no touch: it goes to what lies behind, taken as its parent
             while (action != "type" && target.transform.parent != null
-                && target.GetComponent<Graphic>() is Graphic graphic && !graphic.raycastTarget)
+                && target.GetComponent<Graphic>() is Graphic graphic && (!graphic.raycastTarget || !graphic.enabled))
             {
                 target = target.transform.parent.gameObject;
             }

@@ -90,7 +90,7 @@ namespace Game.Tests
         private static void OpenLibrary(Game game)
         {
             game.EnterHub();
-            UIExt.OpenUIForm<UICardLibrary>(GameEntry.UI);
+            Click(game, "UIMainButton1/btn_card");
             game.StepUntil(() => GameEntry.UI.IsUIOpened<UICardLibrary>(), "the card library");
         }
 

@@ -75,6 +75,7 @@ namespace Game.Tests
                 Assert.Equal(gold + 1000, Count(ItemData.GOLD_ITEM_ID));
                 Assert.Equal(0, GameEntry.Data.GetData<UserData>().m_signState);
                 game.StepUntil(() => !Shown("UIMainButton1/btn_sign/button_0/img_red_dot"), "the red dot off");
+                Assert.NotEqual("ok", game.Touch("click", "UISign/sign/signbox(Clone)/img_box_pink"));
 
                 game.Touch("click", "UISign/done");
                 game.StepUntil(() => !GameEntry.UI.IsUIOpened<UISign>(), "UISign closed");

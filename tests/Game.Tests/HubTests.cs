@@ -131,9 +131,9 @@ namespace Game.Tests
                 UIHome home = game.Form<UIHome>();
                 Assert.True(Shown(home, "btn_event") && Shown(home, "btn_bios") && Shown(home, "btn_diary"));
                 UIMainButton1 buttons = game.Form<UIMainButton1>();
-                Assert.True(Shown(buttons, "btn_city") && Shown(buttons, "button_0", 3));
-                Assert.False(Shown(buttons, "button_0", 2));
-                Assert.False(Shown(buttons, "btn_home") || Shown(buttons, "btn_card") || Shown(buttons, "btn_ability"));
+                Assert.True(Shown(buttons, "btn_city") && Shown(buttons, "btn_card") && Shown(buttons, "button_0", 2));
+                Assert.False(Shown(buttons, "button_0", 1));
+                Assert.False(Shown(buttons, "btn_home") || Shown(buttons, "btn_ability"));
                 // red dots: no live level short of three stars yet, the free draw is due, a daily task reward waits
                 Image[] homeDots = home.GetComponentsInChildren<Image>().Where(i => i.name == "img_red_dot").ToArray();
                 Assert.Equal(new[] { false, false, true }, homeDots.Select(i => i.enabled).ToArray());
@@ -144,18 +144,22 @@ namespace Game.Tests
                 game.Wait(0.2f);
                 Assert.True(Shown(bar, "hp") && !Shown(bar, "diamond"));
                 game.Form<UIHangUp>().Close();
+                game.Wait(0.1f);
 
-                var opened = new (string path, Func<bool> open)[]
+                var opened = new (string path, Func<UGuiForm> form)[]
                 {
-                    ("UIHome/btn_event", () => game.Form<UIChapter1>() != null),
-                    ("UIHome/btn_diary", () => game.Form<UIlottery>() != null),
-                    ("UIMainButton1/btn_task/button_0", () => game.Form<UITask>() != null),
-                    ("UIMainButton1/btn_city", () => game.Form<UILevel1>() != null),
+                    ("UIHome/btn_event", () => game.Form<UIChapter1>()),
+                    ("UIHome/btn_diary", () => game.Form<UIlottery>()),
+                    ("UIMainButton1/btn_task/button_0", () => game.Form<UITask>()),
+                    ("UIMainButton1/btn_iphone/button_0", () => game.Form<UIApp>()),
+                    ("UIMainButton1/btn_city", () => game.Form<UILevel1>()),
                 };
-                foreach (var (path, open) in opened)
+                foreach (var (path, form) in opened)
                 {
                     Assert.Equal("ok", game.Touch("click", path));
-                    game.StepUntil(open, path);
+                    game.StepUntil(() => form() != null, path);
+                    form().Close();
+                    game.Wait(0.1f);
                 }
                 log.AssertClean();
             }

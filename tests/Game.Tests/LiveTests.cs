@@ -113,6 +113,27 @@ namespace Game.Tests
             };
         }
 
+        // Opens the live set of level 2 the way UILevel1 does, the player having cleared level 1.
+        private static void OpenLiveSet(Game game)
+        {
+            Answer("Level/sync", "{\"list\":[{\"id\":1,\"historyStar\":3},{\"id\":2,\"historyStar\":0}]}");
+            game.Wait(0.1f);
+            LevelData levels = GameEntry.Data.GetData<LevelData>();
+            var param = new UILiveParam() { m_curLiveType = UILiveType.level, m_levelChapterConfig = levels.NewChapterConfig, m_levelConfig = levels.NewLevelConfig, m_levelInfo = levels.NewLevelInfo };
+            UIExt.OpenUIForm<UIShadow>(GameEntry.UI);
+            UIExt.OpenUIForm<UILiveScene>(GameEntry.UI, UIGroup.Default, false, param);
+            UIExt.OpenUIForm<UISelect>(GameEntry.UI, UIGroup.Default, false, param);
+            UIExt.OpenUIForm<UILiveLike>(GameEntry.UI, UIGroup.Default, false, param);
+            game.StepUntil(() => GameEntry.UI.IsUIOpened<UISelect>(), "the live set");
+        }
+
+        private static bool LiveClosed()
+        {
+            return !GameEntry.UI.IsUIOpened<UIShadow>() && !GameEntry.UI.IsUIOpened<UILiveScene>() && !GameEntry.UI.IsUIOpened<UISelect>()
+                && !GameEntry.UI.IsUIOpened<UILiveLike>() && !GameEntry.UI.IsUIOpened<UILiveDesc>() && !GameEntry.UI.IsUIOpened<UILiveNpc>()
+                && !GameEntry.UI.IsUIOpened<UILive>() && !GameEntry.UI.IsUIOpened<UILiveFail>();
+        }
+
         [Fact]
         public void ALiveLevelGoesFromItsBubbleThroughCardsAndAGiftToTheStarRewards()
         {
@@ -138,6 +159,10 @@ namespace Game.Tests
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UISelect>(), "the live set");
                 Assert.True(GameEntry.UI.IsUIOpened<UIShadow>() && GameEntry.UI.IsUIOpened<UILiveScene>() && GameEntry.UI.IsUIOpened<UILiveLike>());
                 Assert.Equal(LanguageManager.GetLanguage("level_2_live"), Label("UISelect/txt_taskname1"));
+                game.Touch("down", "UILiveLike/like(Clone)[2]/image_3");
+                Assert.Equal("30", Label("UILiveLike/group2/spoils1(Clone)/txt_spoilsnumber1"));
+                game.Touch("up", "UILiveLike/like(Clone)[2]/image_3");
+                Assert.False(Shown("UILiveLike/group2"));
 
                 // The level's attributes, its two favourites and the base score 1.5×10 + 10 + 10 + 0.5×10.
                 game.Touch("click", "UISelect/btn_ready");
@@ -170,7 +195,9 @@ namespace Game.Tests
                 Assert.Equal(new List<int> { 1102, 1001 }, Assert.Single(starts).appendCards);
                 Assert.False(GameEntry.UI.IsUIOpened<UILiveNpc>());
 
-                // Two cards: 2 × init_time seconds; comments come in, and a tapped gift adds 5% of the 600 viewers.
+                // Two cards: the timer runs 2 × init_time (4 s); comments come in, and a tapped gift adds 5% of the 600 viewers.
+                game.Wait(4);
+                Assert.InRange(UnityPlayer.Program.Find("UILive/img_greedbar").GetComponent<Image>().fillAmount, 0.45f, 0.55f);
                 game.StepUntil(() => Shown("UILive/group2/gift(Clone)/img_reddot"), "a gift");
                 Assert.True(Shown("UILive/grid_chat/chat(Clone)"));
                 game.Touch("click", "UILive/group2/gift(Clone)/img_reddot");
@@ -192,10 +219,67 @@ namespace Game.Tests
                 Assert.Equal(new[] { "11", "2" }, Enumerable.Range(0, 2).Select(i => Label($"UIReward/headbig(Clone)[{i}]/txt_cardgradebig")));
                 Assert.Equal("+100", Label("UIReward/headbig(Clone)[0]/txt_levelup"));
 
+                // Done closes the live; LevelFinish has the map sync the levels again.
+                int syncs = 0;
+                GameEntry.Event.Subscribe(CommonEventArgs<DalveTec.Level.SyncResponse>.EventId, (sender, e) => syncs++);
                 game.Touch("click", "UIReward/btn_done");
-                game.StepUntil(() => !GameEntry.UI.IsUIOpened<UILiveScene>() && !GameEntry.UI.IsUIOpened<UIShadow>()
-                    && !GameEntry.UI.IsUIOpened<UILiveLike>() && !GameEntry.UI.IsUIOpened<UIReward>(), "the live to close");
-                game.StepUntil(() => Shown("UILevel1/img_bubble"), "the map again");
+                game.StepUntil(() => LiveClosed() && !GameEntry.UI.IsUIOpened<UIReward>(), "the live to close");
+                game.StepUntil(() => syncs == 1, "Level/sync after LevelFinish");
+                Assert.True(Shown("UILevel1/img_bubble"));
+                log.AssertClean();
+            }
+        }
+
+        [Fact]
+        public void BackFromTheAttributesAsksFirstAndThenClosesTheLive()
+        {
+            using (var game = new Game())
+            {
+                game.EnterHub();
+                OpenLiveSet(game);
+                game.Touch("click", "UISelect/btn_ready");
+                game.StepUntil(() => GameEntry.UI.IsUIOpened<UILiveDesc>(), "UILiveDesc");
+                game.Touch("click", "UILiveDesc/btn_back");
+                game.StepUntil(() => GameEntry.UI.IsUIOpened<UIDialogOkCancle>(), "the confirm dialog");
+                Assert.Equal(LanguageManager.GetLanguage("200004"), Label("UIDialogOkCancle/txt_after"));
+                game.Touch("click", "UIDialogOkCancle/btn_cancle");
+                game.Wait(0.5f);
+                Assert.True(GameEntry.UI.IsUIOpened<UILiveDesc>() && GameEntry.UI.IsUIOpened<UILiveScene>());
+
+                game.Touch("click", "UILiveDesc/btn_back");
+                game.StepUntil(() => GameEntry.UI.IsUIOpened<UIDialogOkCancle>(), "the confirm dialog again");
+                game.Touch("click", "UIDialogOkCancle/btn_agree");
+                game.StepUntil(LiveClosed, "the live to close");
+            }
+        }
+
+        [Fact]
+        public void NoStarOpensUILiveFailWhoseDoneClosesTheLive()
+        {
+            using (var game = new Game())
+            using (var log = new ErrorLog())
+            {
+                game.EnterHub();
+                var results = new List<DalveTec.Level.ResultRequest>();
+                GameEntry.Event.Subscribe(CommonEventArgs<DalveTec.Level.ResultResponse>.EventId,
+                    (sender, e) => results.Add(((CommonEventArgs<DalveTec.Level.ResultResponse>)e).data.request));
+                OpenLiveSet(game);
+                game.Touch("click", "UISelect/btn_ready");
+                game.StepUntil(() => GameEntry.UI.IsUIOpened<UILiveDesc>(), "UILiveDesc");
+                game.Touch("click", "UILiveDesc/btn_select");
+                game.StepUntil(() => Shown("UILiveNpc/head(Clone)[2]"), "the cards");
+                game.Touch("click", "UILiveNpc/head(Clone)[2]/img_npc");
+                game.Touch("click", "UILiveNpc/btn_live");
+                game.StepUntil(() => Shown("UILive/btn_select"), "the end of the live", 40);
+
+                // 40 + 175 (1001) = 215 of 600 even with a gift (+30) is under 60%.
+                game.Touch("click", "UILive/btn_select");
+                game.StepUntil(() => GameEntry.UI.IsUIOpened<UILiveFail>(), "UILiveFail");
+                Assert.Equal(0, Assert.Single(results).finalStar);
+                Assert.False(GameEntry.UI.IsUIOpened<UIReward>());
+                Assert.Equal(0, GameEntry.Data.GetData<LevelData>().FindLevel(2).historyStar);
+                game.Touch("click", "UILiveFail/btn_done");
+                game.StepUntil(LiveClosed, "the live to close");
                 log.AssertClean();
             }
         }

@@ -295,6 +295,8 @@ namespace Game.Tests
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UIUnlockTips>(), "UIUnlockTips");
                 game.StepUntil(() => Toast(LanguageManager.GetLanguage("UILevel_unlock", true, 100)), "the subscribers toast");
                 Assert.False(GameEntry.UI.IsUIOpened<UIPlot>());
+                Assert.Equal("ok", game.Touch("click", "UIUnlockTips/btn_redo"));
+                game.StepUntil(() => GameEntry.UI.IsUIOpened<UIChapter1>() && !GameEntry.UI.IsUIOpened<UIUnlockTips>(), "the replay list from the tips");
             }
         }
 

@@ -359,6 +359,7 @@ namespace DalveTec.UI
                 {
                   GameEntry.GOPool.ReleaseObject(m_publicItemIcon.gameObject);
                 }
+                m_publicItemIcon = null;
             }
         }
 

@@ -287,7 +287,7 @@ namespace DalveTec.UI
 
         private void OnUpdateLevel(object sender, GameEventArgs e)
         {
-            if (gameObject.activeInHierarchy)
+            if (gameObject.activeInHierarchy && !m_unlockIsShowing)
             {
                 CreateChapterPosItem();
             }
@@ -446,6 +446,11 @@ namespace DalveTec.UI
             if (m_currentLevelFunctionUnlockDataList.Count > 0)
             {
                 Showing(m_currentLevelFunctionUnlockDataList[0]);
+            }
+            else if (m_suspendCreateLevel && gameObject.activeInHierarchy)
+            {
+                m_suspendCreateLevel = false;
+                CreateChapterPosItem();
             }
         }
         private void ShowLevelUnlockWindow(LevelFunctionUnlockData _data)
