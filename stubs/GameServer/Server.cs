@@ -2,7 +2,7 @@
 // class): an HttpListener on 127.0.0.1 that answers from answers/<URL>.json, where "$now" is the time
 // and "$request.<field>" a field of the request; a file {"$answerBy":"<field>","<value>":{...},...} answers
 // the record named by that request field's value (a record may answer by another field the same way); a field named
-// "<URL>.<field>" (here and in "$request.") is one of the last request sent to that URL; a test may set
+// "<URL>.<field>" (here and in "$request.") is one of the last request sent to that URL since the last login; a test may set
 // Answers[<URL>] in place of a file. It keeps no game rules.
 using System;
 using System.Collections.Generic;
@@ -103,6 +103,10 @@ namespace GameServer
             if (url == "account/create")
             {
                 m_createdGuids.Add((string)request["guid"]);
+            }
+            if (url == "account/login1")
+            {
+                m_lastRequests.Clear();
             }
             if (url == "account/login1" && !m_createdGuids.Contains((string)request["guid"]))
             {

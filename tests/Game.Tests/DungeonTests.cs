@@ -233,6 +233,7 @@ namespace Game.Tests
                 log.AssertClean();
             }
         }
+
         [Fact]
         public void ALevelShowsItsRewardsAndChallengesAndPlaysBensCardsToTheRewardThenAgainToAFailure()
         {
@@ -287,6 +288,7 @@ namespace Game.Tests
                 log.AssertClean();
             }
         }
+
         [Fact]
         public void ALevelNeedsItsDungeonVitThenACardOfTheRole()
         {

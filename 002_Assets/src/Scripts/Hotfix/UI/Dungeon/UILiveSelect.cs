@@ -358,6 +358,7 @@ namespace DalveTec.UI
             public void OnClose()
             {
                 if (m_publicItemIcon != null) GameEntry.GOPool.ReleaseObject(m_publicItemIcon.gameObject);
+                m_publicItemIcon = null;
             }
         }
 
