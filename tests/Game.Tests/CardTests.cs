@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using DalveTec;
 using DalveTec.Data;
@@ -24,47 +22,9 @@ namespace Game.Tests
         private const string Library = "UICardLibrary";
         private const string Details = "UICardDetails";
 
-        /// <summary>Collects the ERROR lines of the log while a job runs.</summary>
-        private sealed class ErrorLog : IDisposable
-        {
-            private readonly TextWriter m_old = Console.Error;
-            private readonly StringWriter m_text = new StringWriter();
-
-            public ErrorLog()
-            {
-                Console.SetError(TextWriter.Synchronized(m_text));
-            }
-
-            public void AssertClean()
-            {
-                Assert.DoesNotContain("ERROR", m_text.ToString());
-            }
-
-            public void Dispose()
-            {
-                Console.SetError(m_old);
-                m_old.Write(m_text.ToString());
-            }
-        }
-
         private static CardData Cards => GameEntry.Data.GetData<CardData>();
 
         private static ItemData Items => GameEntry.Data.GetData<ItemData>();
-
-        private static bool Toast(string text)
-        {
-            return GameEntry.UI.GetUIForm<UITips>().GetComponentsInChildren<Text>().Any(label => label.text == text);
-        }
-
-        private static void WaitToast(Game game, string text)
-        {
-            game.StepUntil(() => Toast(text), "the toast '" + text + "'");
-        }
-
-        private static string Label(string path)
-        {
-            return UnityPlayer.Program.Find(path).GetComponent<Text>().text;
-        }
 
         private static List<string> Labels(string listPath, string item, string label)
         {
@@ -121,7 +81,6 @@ namespace Game.Tests
         [Fact]
         public void LibraryListsCardsByRarityFiltersByRoleAndOpensACard()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             {
                 OpenLibrary(game);
@@ -141,36 +100,34 @@ namespace Game.Tests
                 game.StepUntil(() => UnityPlayer.Program.Find("UIDiamond/money/add/img_normal")?.activeInHierarchy == true, "the gold in the resource bar");
                 Click(game, "UIDiamond/money/add/img_normal");
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UIDialogOkCancle>(), "the question to buy gold");
-                Assert.StartsWith("Spend", Label("UIDialogOkCancle/txt_after"));
+                Assert.StartsWith("Spend", game.Label("UIDialogOkCancle/txt_after"));
                 Click(game, "UIDialogOkCancle/btn_cancle");
                 game.StepUntil(() => !GameEntry.UI.IsUIOpened<UIDialogOkCancle>(), "the question to close");
 
                 OpenCard(game, 1);
-                Assert.Equal(LanguageManager.GetLanguage("card_1102_name"), Label($"{Details}/txdt_cardname"));
-                Assert.Equal("Lv10/20", Label($"{Details}/info/txt_lv"));
-                log.AssertClean();
+                Assert.Equal(LanguageManager.GetLanguage("card_1102_name"), game.Label($"{Details}/txdt_cardname"));
+                Assert.Equal("Lv10/20", game.Label($"{Details}/info/txt_lv"));
+                game.AssertNoErrors();
             }
         }
 
         [Fact]
         public void FragmentsTabResolvesTheOwnedCardsFragmentsAndListsTheOthers()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             {
                 OpenLibrary(game);
                 OpenFragments(game);
-                WaitToast(game, LanguageManager.GetLanguage("Redundant_Menory_Fragment", 85, "item_star_dust_name"));
+                game.WaitToast(LanguageManager.GetLanguage("Redundant_Menory_Fragment", 85, "item_star_dust_name"));
                 Assert.Equal(85, Items.GetItemCount(10007));
                 Assert.Equal(new[] { "10/10", "10/10", "3/10" }, Labels($"{Library}/grid_card", "fragment", "txt_fragment_number"));
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 
         [Fact]
         public void FragmentsShowTipsWhenShortAskToMergeAndSynthesiseTheCard()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             {
                 OpenLibrary(game);
@@ -184,9 +141,9 @@ namespace Game.Tests
                 Click(game, $"{Library}/fragment(Clone)[0]/img_npc");
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UIDialogOkCancle>(), "the merge question");
                 Assert.Equal(LanguageManager.GetLanguage("merge_card", 50000, LanguageManager.GetLanguage("card_1202_name")),
-                    Label("UIDialogOkCancle/txt_after"));
+                    game.Label("UIDialogOkCancle/txt_after"));
                 Click(game, "UIDialogOkCancle/btn_agree");
-                WaitToast(game, LanguageManager.GetLanguage("coin_insufficient"));
+                game.WaitToast(LanguageManager.GetLanguage("coin_insufficient"));
                 Assert.Null(Cards.FindCardInfoById(1202));
 
                 Click(game, $"{Library}/fragment(Clone)[1]/img_npc");
@@ -196,14 +153,13 @@ namespace Game.Tests
                 game.StepUntil(() => Items.GetItemCount(31201) == 0, "the fragments to go");
                 Assert.Equal(4500, Items.GetItemCount(10001));
                 Assert.Equal(new[] { "10/10", "3/10" }, Labels($"{Library}/grid_card", "fragment", "txt_fragment_number"));
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 
         [Fact]
         public void ExpItemsLevelUpTheCardByClickOrHoldUpToItsMax()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             {
                 OpenLibrary(game);
@@ -213,11 +169,11 @@ namespace Game.Tests
                 Click(game, $"{items}/spoils1(Clone)[1]/img_spoilsicon");
                 game.StepUntil(() => Cards.FindCardInfoById(1001).level == 2, "the level-up answer");
                 game.Wait(0.1f);
-                Assert.Equal("Lv.1>Lv.2", Label($"{Details}/group9/txt_lvup"));
+                Assert.Equal("Lv.1>Lv.2", game.Label($"{Details}/group9/txt_lvup"));
                 Assert.Equal(4, Items.GetItemCount(2002));
 
                 Assert.Equal("ok", game.Touch("down", $"{items}/spoils1(Clone)[2]/img_spoilsicon"));
-                WaitToast(game, LanguageManager.GetLanguage("upgrade_item_deficiency"));
+                game.WaitToast(LanguageManager.GetLanguage("upgrade_item_deficiency"));
 
                 Assert.Equal("ok", game.Touch("down", $"{items}/spoils1(Clone)[0]/img_spoilsicon"));
                 game.Wait(0.5f);
@@ -227,27 +183,26 @@ namespace Game.Tests
                 CloseCard(game);
                 OpenCard(game, 0);
                 Click(game, $"{items}/spoils1(Clone)[0]/img_spoilsicon");
-                WaitToast(game, LanguageManager.GetLanguage("200005"));
+                game.WaitToast(LanguageManager.GetLanguage("200005"));
                 Assert.Equal(8, Items.GetItemCount(2001));
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 
         [Fact]
         public void StarUpNeedsMaterialsLevelAndRoomForAStar()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             {
                 OpenLibrary(game);
                 OpenCard(game, 2, "tog_star");
                 Click(game, $"{Details}/star/btn_rising");
-                WaitToast(game, LanguageManager.GetLanguage("200007"));
+                game.WaitToast(LanguageManager.GetLanguage("200007"));
 
                 CloseCard(game);
                 OpenCard(game, 0, "tog_star");
                 Click(game, $"{Details}/star/btn_rising");
-                WaitToast(game, LanguageManager.GetLanguage("200012"));
+                game.WaitToast(LanguageManager.GetLanguage("200012"));
                 Assert.Equal(5, Cards.FindCardInfoById(1003).star);
 
                 CloseCard(game);
@@ -259,58 +214,55 @@ namespace Game.Tests
                 Assert.Equal(new[] { 4000, 0 }, new[] { Items.GetItemCount(10001), Items.GetItemCount(31102) });
                 Assert.Equal(new[] { "1/4", "0/10" }, Labels($"{Details}/star/grid_spoils2", "spoils2", "txt_quantity"));
                 Click(game, $"{Details}/star/btn_rising");
-                WaitToast(game, LanguageManager.GetLanguage("200010"));
-                log.AssertClean();
+                game.WaitToast(LanguageManager.GetLanguage("200010"));
+                game.AssertNoErrors();
             }
         }
 
         [Fact]
         public void StarRewardNeedsItsStarsOnceThenAddsStarDust()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             {
                 OpenLibrary(game);
                 string prize = $"{Details}/details/prize/prize2(Clone)";
                 OpenCard(game, 2, "tog_details");
                 Click(game, $"{prize}[3]/img_prize");
-                WaitToast(game, LanguageManager.GetLanguage("200008"));
+                game.WaitToast(LanguageManager.GetLanguage("200008"));
 
                 CloseCard(game);
                 OpenCard(game, 0, "tog_details");
-                Assert.Equal("2", Label($"{prize}[3]/txt_star_number"));
+                Assert.Equal("2", game.Label($"{prize}[3]/txt_star_number"));
                 Click(game, $"{prize}[3]/img_prize");
-                WaitToast(game, LanguageManager.GetLanguage("200009"));
-                Assert.Equal("4", Label($"{prize}[1]/txt_star_number"));
+                game.WaitToast(LanguageManager.GetLanguage("200009"));
+                Assert.Equal("4", game.Label($"{prize}[1]/txt_star_number"));
                 Click(game, $"{prize}[1]/img_prize");
-                WaitToast(game, LanguageManager.GetLanguage("item_star_dust_name") + "+30");
+                game.WaitToast(LanguageManager.GetLanguage("item_star_dust_name") + "+30");
                 Assert.Equal(30, Items.GetItemCount(10007));
                 Assert.Equal("2;3;4", Cards.FindCardInfoById(1003).ownRewardStars);
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 
         [Fact]
         public void DetailsTellTheStoryAndTheTopicsTheCardUnlocks()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             {
                 OpenLibrary(game);
                 OpenCard(game, 0, "tog_details");
-                Assert.Equal(LanguageManager.GetLanguage("card_1003_desc"), Label($"{Details}/details/txt_story"));
+                Assert.Equal(LanguageManager.GetLanguage("card_1003_desc"), game.Label($"{Details}/details/txt_story"));
                 string topic = $"{Details}/details/Content/reward(Clone)";
                 Assert.Equal(LanguageManager.GetLanguage("topic_unlock_desc", LanguageManager.GetLanguage("role_ben"),
-                    LanguageManager.GetLanguage("telephone"), LanguageManager.GetLanguage("social_301_name")), Label($"{topic}/txt_reward"));
-                Assert.Equal(LanguageManager.GetLanguage("receive_memory_desc"), Label($"{topic}/txt_reward_need1"));
-                log.AssertClean();
+                    LanguageManager.GetLanguage("telephone"), LanguageManager.GetLanguage("social_301_name")), game.Label($"{topic}/txt_reward"));
+                Assert.Equal(LanguageManager.GetLanguage("receive_memory_desc"), game.Label($"{topic}/txt_reward_need1"));
+                game.AssertNoErrors();
             }
         }
 
         [Fact]
         public void GoodsTipsShowTheItemWithItsDropWays()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             {
                 OpenLibrary(game);
@@ -318,14 +270,14 @@ namespace Game.Tests
                 Click(game, $"{Details}/star/grid_spoils2/spoils2(Clone)[0]/img_spoilsicon");
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UIGoodsTips>(), "the tips of a material");
                 game.StepUntil(() => UnityPlayer.Program.Find("UIGoodsTips/address1(Clone)") != null, "the drop ways");
-                Assert.Equal(LanguageManager.GetLanguage("item_star_crystal_name"), Label("UIGoodsTips/txt_name"));
-                Assert.Equal(LanguageManager.GetLanguage("item_star_crystal_desc"), Label("UIGoodsTips/txt_details"));
-                Assert.Equal("Stack:3", Label("UIGoodsTips/txt_stack"));
+                Assert.Equal(LanguageManager.GetLanguage("item_star_crystal_name"), game.Label("UIGoodsTips/txt_name"));
+                Assert.Equal(LanguageManager.GetLanguage("item_star_crystal_desc"), game.Label("UIGoodsTips/txt_details"));
+                Assert.Equal("Stack:3", game.Label("UIGoodsTips/txt_stack"));
                 Assert.Equal(new[] { LanguageManager.GetLanguage("drop_way_3") }, Labels("UIGoodsTips/address", "address1", "txt_address"));
                 Assert.NotNull(UnityPlayer.Program.Find("UIGoodsTips/img_box/UIPublicIconItem(Clone)"));
                 Click(game, "UIGoodsTips/address1(Clone)");
                 game.StepUntil(() => !GameEntry.UI.IsUIOpened<UIGoodsTips>(), "a drop way to close the tips");
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 

@@ -25,17 +25,6 @@ namespace Game.Tests
     {
         private const string HpItem = "UIDiamond/hp/add/img_normal";
 
-        private static bool Shown(string path)
-        {
-            return UnityPlayer.Program.Find(path) != null;
-        }
-
-        private static bool Toast(string text)
-        {
-            UITips tips = GameEntry.UI.GetUIForm<UITips>();
-            return tips != null && tips.GetComponentsInChildren<Text>().Any(label => label.text == text);
-        }
-
         private static ItemData Items => GameEntry.Data.GetData<ItemData>();
 
         /// <summary>The item count, read through the balance check the game uses.</summary>
@@ -62,25 +51,25 @@ namespace Game.Tests
             using (var game = new Game())
             {
                 game.EnterHub();
-                Assert.False(Shown("UIMainButton1/btn_sign/button_0"));
+                Assert.False(game.Present("UIMainButton1/btn_sign/button_0"));
                 ClearFirstLevel();
-                game.StepUntil(() => GameEntry.UI.IsUIOpened<UISign>() && Shown("UISign/sign/signbox(Clone)[6]"), "UISign with the round's seven days");
-                Assert.True(Shown("UIMainButton1/btn_sign/button_0/img_red_dot"));
+                game.StepUntil(() => GameEntry.UI.IsUIOpened<UISign>() && game.Present("UISign/sign/signbox(Clone)[6]"), "UISign with the round's seven days");
+                Assert.True(game.Present("UIMainButton1/btn_sign/button_0/img_red_dot"));
                 Assert.Equal(LanguageManager.GetLanguage("620001"), game.Form<UISign>().m_signDes.text);
 
                 int gold = Count(ItemData.GOLD_ITEM_ID);
                 Assert.Equal("ok", game.Touch("click", "UISign/sign/signbox(Clone)/img_box_pink"));
                 string toast = LanguageManager.GetLanguage("sign_in_reward", true, LanguageManager.GetLanguage("item_gold_name"), 1000);
-                game.StepUntil(() => Toast(toast), "the sign-in reward toast");
+                game.StepUntil(() => game.Toast(toast), "the sign-in reward toast");
                 Assert.Equal(gold + 1000, Count(ItemData.GOLD_ITEM_ID));
                 Assert.Equal(0, GameEntry.Data.GetData<UserData>().m_signState);
-                game.StepUntil(() => !Shown("UIMainButton1/btn_sign/button_0/img_red_dot"), "the red dot off");
+                game.StepUntil(() => !game.Present("UIMainButton1/btn_sign/button_0/img_red_dot"), "the red dot off");
                 Assert.NotEqual("ok", game.Touch("click", "UISign/sign/signbox(Clone)/img_box_pink"));
 
                 game.Touch("click", "UISign/done");
                 game.StepUntil(() => !GameEntry.UI.IsUIOpened<UISign>(), "UISign closed");
                 Assert.Equal("ok", game.Touch("click", "UIMainButton1/btn_sign/button_0"));
-                game.StepUntil(() => Shown("UISign/sign/signbox(Clone)[6]"), "UISign from its button");
+                game.StepUntil(() => game.Present("UISign/sign/signbox(Clone)[6]"), "UISign from its button");
             }
         }
 
@@ -91,18 +80,18 @@ namespace Game.Tests
             {
                 game.EnterHub();
                 game.Touch("click", "UIHome/btn_bios");
-                game.StepUntil(() => Shown("UIHangUp/group3/time/time1"), "the idle task choice");
+                game.StepUntil(() => game.Present("UIHangUp/group3/time/time1"), "the idle task choice");
                 UIHangUp hangUp = game.Form<UIHangUp>();
                 Assert.Equal("30", hangUp.m_timeItem1.m_txtTime.text);
-                Assert.True(Shown("UIHangUp/group3/time/time4/img_time_lock"));
+                Assert.True(game.Present("UIHangUp/group3/time/time4/img_time_lock"));
 
                 game.Touch("click", "UIHangUp/group3/star/star3/img_star_cock");
-                game.StepUntil(() => Toast(LanguageManager.GetLanguage("condition_player_level", true, "3", "")), "the locked star's toast");
+                game.StepUntil(() => game.Toast(LanguageManager.GetLanguage("condition_player_level", true, "3", "")), "the locked star's toast");
 
                 game.Touch("click", "UIHangUp/group3/time/time3");
                 game.Touch("click", "UIHangUp/group3/btn_start");
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UIDialogOkCancle>(), "the low stamina dialog");
-                Assert.Equal(LanguageManager.GetLanguage("200003"), UnityPlayer.Program.Find("UIDialogOkCancle/txt_after").GetComponent<Text>().text);
+                Assert.Equal(LanguageManager.GetLanguage("200003"), game.Label("UIDialogOkCancle/txt_after"));
                 game.Touch("click", "UIDialogOkCancle/btn_cancle");
 
                 InitiatingTimedTaskRequest sent = null;
@@ -120,15 +109,15 @@ namespace Game.Tests
                 long end = DateTimeOffset.UtcNow.AddMinutes(-30).AddSeconds(2).ToUnixTimeMilliseconds();
                 game.Server.Answers["Task/queryTimedTask"] = "{\"taskId\":2,\"timeId\":1,\"endTime\":" + end + "}";
                 game.Touch("click", "UIHome/btn_bios");
-                game.StepUntil(() => Shown("UIHangUp/group5/img_time_box"), "the running task");
+                game.StepUntil(() => game.Present("UIHangUp/group5/img_time_box"), "the running task");
                 game.StepUntil(() => hangUp.m_group5.m_txtTimer.text == "00:01", "the countdown");
-                Assert.False(Shown("UIHangUp/group3"));
+                Assert.False(game.Present("UIHangUp/group3"));
                 game.StepUntil(() =>
                 {
                     game.Touch("click", "UIHangUp/group5/img_time_box");
-                    return Shown("UIHangUp/group6/Content/rewardgoods/rewardgoods1(Clone)[1]");
+                    return game.Present("UIHangUp/group6/Content/rewardgoods/rewardgoods1(Clone)[1]");
                 }, "the task's rewards");
-                Assert.Equal("300", UnityPlayer.Program.Find("UIHangUp/group6/Content/rewardgoods/rewardgoods1(Clone)/txt_number").GetComponent<Text>().text);
+                Assert.Equal("300", game.Label("UIHangUp/group6/Content/rewardgoods/rewardgoods1(Clone)/txt_number"));
                 game.Touch("click", "UIHangUp/group6/img_black");
                 game.StepUntil(() => !GameEntry.UI.IsUIOpened<UIHangUp>(), "the form closed");
             }
@@ -149,7 +138,7 @@ namespace Game.Tests
                 game.EnterHub();
                 SetServerHour(6);
                 game.Wait(5);
-                game.StepUntil(() => Shown("UIMainButton1/btn_hp"), "the stamina button");
+                game.StepUntil(() => game.Present("UIMainButton1/btn_hp"), "the stamina button");
                 game.Touch("click", "UIMainButton1/btn_hp");
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UIGetHP>(), "UIGetHP");
                 UIGetHP getHp = game.Form<UIGetHP>();
@@ -158,7 +147,7 @@ namespace Game.Tests
                 Assert.Equal("- 12:00", getHp.m_txtEnd.text);
                 Assert.True(GameEntry.Data.GetData<TaskData>().CheckVitReceiveById(0));
                 game.Wait(5.5f);
-                Assert.False(Shown("UIMainButton1/btn_hp"));
+                Assert.False(game.Present("UIMainButton1/btn_hp"));
                 game.Touch("click", "UIGetHP/img_white");
                 game.StepUntil(() => !GameEntry.UI.IsUIOpened<UIGetHP>(), "UIGetHP closed");
             }
@@ -178,13 +167,13 @@ namespace Game.Tests
                 game.StepUntil(() => GameEntry.Data.GetData<TaskData>().CheckVitReceiveById(1), "the taken windows");
                 SetServerHour(18);
                 game.Wait(6);
-                Assert.False(Shown("UIMainButton1/btn_hp"));
+                Assert.False(game.Present("UIMainButton1/btn_hp"));
                 SetServerHour(23);
                 game.Wait(6);
-                Assert.False(Shown("UIMainButton1/btn_hp"));
+                Assert.False(game.Present("UIMainButton1/btn_hp"));
                 SetServerHour(6);
                 game.Wait(6);
-                Assert.True(Shown("UIMainButton1/btn_hp"));
+                Assert.True(game.Present("UIMainButton1/btn_hp"));
             }
         }
 
@@ -194,16 +183,16 @@ namespace Game.Tests
             using (var game = new Game())
             {
                 game.EnterHub();
-                game.StepUntil(() => Shown("UIMainButton1/btn_task/button_0/img_red_dot"), "the task red dot");
+                game.StepUntil(() => game.Present("UIMainButton1/btn_task/button_0/img_red_dot"), "the task red dot");
                 game.Touch("click", "UIMainButton1/btn_task/button_0");
-                game.StepUntil(() => Shown("UITask/scroll_task/content/item(Clone)[2]"), "the three tasks");
+                game.StepUntil(() => game.Present("UITask/scroll_task/content/item(Clone)[2]"), "the three tasks");
                 UITask task = game.Form<UITask>();
                 Assert.Equal("10", task.m_txtDayActive.text);
                 Assert.Equal("20", task.m_txtWeekActive.text);
-                Assert.Equal(LanguageManager.GetLanguage("daily_task_1"), UnityPlayer.Program.Find("UITask/scroll_task/content/item(Clone)/txt_name").GetComponent<Text>().text);
-                Assert.Equal("1/1", UnityPlayer.Program.Find("UITask/scroll_task/content/item(Clone)/txt_progress").GetComponent<Text>().text);
-                Assert.True(Shown("UITask/scroll_task/content/item(Clone)[1]/img_received"));
-                Assert.False(Shown("UITask/scroll_task/content/item(Clone)[1]/btn_receive"));
+                Assert.Equal(LanguageManager.GetLanguage("daily_task_1"), game.Label("UITask/scroll_task/content/item(Clone)/txt_name"));
+                Assert.Equal("1/1", game.Label("UITask/scroll_task/content/item(Clone)/txt_progress"));
+                Assert.True(game.Present("UITask/scroll_task/content/item(Clone)[1]/img_received"));
+                Assert.False(game.Present("UITask/scroll_task/content/item(Clone)[1]/btn_receive"));
 
                 int gold = Count(ItemData.GOLD_ITEM_ID);
                 game.Touch("click", "UITask/scroll_task/content/item(Clone)[2]/btn_receive");
@@ -211,7 +200,7 @@ namespace Game.Tests
                 Assert.Equal(gold, Count(ItemData.GOLD_ITEM_ID));
 
                 game.Touch("click", "UITask/scroll_task/content/item(Clone)/btn_receive");
-                game.StepUntil(() => Toast(LanguageManager.GetLanguage("item_gold_name") + " x300"), "the reward toast");
+                game.StepUntil(() => game.Toast(LanguageManager.GetLanguage("item_gold_name") + " x300"), "the reward toast");
                 Assert.Equal(gold + 300, Count(ItemData.GOLD_ITEM_ID));
                 game.Touch("click", "UITask/btn_close");
                 game.StepUntil(() => !GameEntry.UI.IsUIOpened<UITask>(), "UITask closed");
@@ -225,14 +214,14 @@ namespace Game.Tests
             {
                 game.EnterHub();
                 int diamonds = Count(ItemData.DIAMOND_ITEM_ID);
-                game.StepUntil(() => Shown(HpItem), "the stamina item");
+                game.StepUntil(() => game.Present(HpItem), "the stamina item");
                 Assert.Equal("ok", game.Touch("click", HpItem));
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UIDialogOkCancle>(), "the buy dialog");
                 string tips = LanguageManager.GetLanguage("buy_tips", true, 50, LanguageManager.GetLanguage("item_diamond_name"), 60, LanguageManager.GetLanguage("item_vit_name"), 1, 5);
-                Assert.Equal(tips, UnityPlayer.Program.Find("UIDialogOkCancle/txt_after").GetComponent<Text>().text);
+                Assert.Equal(tips, game.Label("UIDialogOkCancle/txt_after"));
 
                 game.Touch("click", "UIDialogOkCancle/btn_agree");
-                game.StepUntil(() => Toast(LanguageManager.GetLanguage("buy_succeed", 60, LanguageManager.GetLanguage("item_vit_name"))), "the bought toast");
+                game.StepUntil(() => game.Toast(LanguageManager.GetLanguage("buy_succeed", 60, LanguageManager.GetLanguage("item_vit_name"))), "the bought toast");
                 Assert.Equal(diamonds - 50, Count(ItemData.DIAMOND_ITEM_ID));
             }
         }
@@ -244,9 +233,9 @@ namespace Game.Tests
             {
                 game.Server.Answers["User/queryPurchaseStatus"] = "{\"currentPurchaseTimes\":5,\"payId\":3}";
                 game.EnterHub();
-                game.StepUntil(() => Shown(HpItem), "the stamina item");
+                game.StepUntil(() => game.Present(HpItem), "the stamina item");
                 Assert.Equal("ok", game.Touch("click", HpItem));
-                game.StepUntil(() => Toast(LanguageManager.GetLanguage("bug_limit")), "the limit toast");
+                game.StepUntil(() => game.Toast(LanguageManager.GetLanguage("bug_limit")), "the limit toast");
                 game.Wait(0.5f);
                 Assert.False(GameEntry.UI.IsUIOpened<UIDialogOkCancle>());
             }
@@ -264,20 +253,20 @@ namespace Game.Tests
                 // gold costs 200 diamonds: the client's balance check refuses it
                 // the bar's gold beside the card library (the card area's form, opened as its own tests do)
                 UIExt.OpenUIForm<UICardLibrary>(GameEntry.UI);
-                game.StepUntil(() => Shown("UIDiamond/money/add/img_normal"), "the gold item");
+                game.StepUntil(() => game.Present("UIDiamond/money/add/img_normal"), "the gold item");
                 Assert.Equal("ok", game.Touch("click", "UIDiamond/money/add/img_normal"));
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UIDialogOkCancle>(), "the gold dialog");
                 game.Touch("click", "UIDialogOkCancle/btn_agree");
-                game.StepUntil(() => Toast(LanguageManager.GetLanguage("buy_failure", LanguageManager.GetLanguage("item_gold_name"))), "the failure toast");
+                game.StepUntil(() => game.Toast(LanguageManager.GetLanguage("buy_failure", LanguageManager.GetLanguage("item_gold_name"))), "the failure toast");
                 Assert.Equal(100, Count(ItemData.DIAMOND_ITEM_ID));
                 game.Form<UICardLibrary>().Close();
 
                 // stamina (50 diamonds) skips the check: the server decides
-                game.StepUntil(() => Shown(HpItem), "the stamina item");
+                game.StepUntil(() => game.Present(HpItem), "the stamina item");
                 game.Touch("click", HpItem);
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UIDialogOkCancle>(), "the stamina dialog");
                 game.Touch("click", "UIDialogOkCancle/btn_agree");
-                game.StepUntil(() => Toast(LanguageManager.GetLanguage("buy_succeed", 60, LanguageManager.GetLanguage("item_vit_name"))), "the bought toast");
+                game.StepUntil(() => game.Toast(LanguageManager.GetLanguage("buy_succeed", 60, LanguageManager.GetLanguage("item_vit_name"))), "the bought toast");
                 Assert.Equal(50, Count(ItemData.DIAMOND_ITEM_ID));
             }
         }

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Config;
 using DalveTec;
@@ -19,33 +17,9 @@ namespace Game.Tests
 {
     public class DebugTests
     {
-        /// <summary>Collects what the game logs as errors during a test (and passes it on at the end).</summary>
-        private sealed class ErrorLog : IDisposable
-        {
-            private readonly TextWriter m_old = Console.Error;
-            private readonly StringWriter m_text = new StringWriter();
-
-            public ErrorLog()
-            {
-                Console.SetError(TextWriter.Synchronized(m_text));
-            }
-
-            public void AssertClean()
-            {
-                Assert.DoesNotContain("ERROR", m_text.ToString());
-            }
-
-            public void Dispose()
-            {
-                Console.SetError(m_old);
-                m_old.Write(m_text.ToString());
-            }
-        }
-
         [Fact]
         public void GmConsoleSendsTypedAndQuickCommandsThenResyncs()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             {
                 game.EnterHub();
@@ -76,14 +50,13 @@ namespace Game.Tests
 
                 game.Touch("click", "UIGM/img_trigger");
                 Assert.False(gm.m_panel.gameObject.activeSelf);
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 
         [Fact]
         public void GmSetNewInstallMakesTheNextLoginSendInstallAgain()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             {
                 game.StepUntil(() => game.Form<UIStart>() != null && game.Form<UIStart>().m_txtServerCode.text != "", "the server list");
@@ -100,14 +73,13 @@ namespace Game.Tests
                 game.Touch("click", "UIName/but_confirm");
                 game.StepUntil(() => GameEntry.Procedure.CurrentProcedure is DalveTec.Procedures.ProcedureForeword, "the prologue");
                 Assert.Equal(2, installs);
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 
         [Fact]
         public void DebugKeysShowAToastALevelUpACardAndAnIntimacyNotice()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             {
                 game.EnterHub();
@@ -137,7 +109,7 @@ namespace Game.Tests
                 Assert.Equal("Ben", intimacy.m_roleFavorInfo.m_txtName.text);
                 Assert.True(intimacy.m_popUpInfo.gameObject.activeSelf);
                 game.Wait(3f);
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
     }

@@ -8,7 +8,6 @@ using DalveTec.Language;
 using DalveTec.UI;
 using GarviRio;
 using Newtonsoft.Json.Linq;
-using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
@@ -21,29 +20,6 @@ namespace Game.Tests
     /// </summary>
     public class DungeonTests
     {
-        /// <summary>Collects the ERROR lines of the log while a job runs.</summary>
-        private sealed class ErrorLog : IDisposable
-        {
-            private readonly TextWriter m_old = Console.Error;
-            private readonly StringWriter m_text = new StringWriter();
-
-            public ErrorLog()
-            {
-                Console.SetError(TextWriter.Synchronized(m_text));
-            }
-
-            public void AssertClean()
-            {
-                Assert.DoesNotContain("ERROR", m_text.ToString());
-            }
-
-            public void Dispose()
-            {
-                Console.SetError(m_old);
-                m_old.Write(m_text.ToString());
-            }
-        }
-
         /// <summary>The requests of one kind the game got answers to.</summary>
         private sealed class Answered<TResponse> : IDisposable where TResponse : class
         {
@@ -65,79 +41,24 @@ namespace Game.Tests
             }
         }
 
-        private static GameObject Find(string path)
-        {
-            return UnityPlayer.Program.Find(path);
-        }
-
-        private static bool Shown(string path)
-        {
-            GameObject found = Find(path);
-            return found != null && found.activeInHierarchy;
-        }
-
         // Shown with its picture on: an Image turned off draws nothing.
-        private static bool Drawn(string path)
+        private static bool Drawn(Game game, string path)
         {
-            return Shown(path) && Find(path).GetComponent<Graphic>().enabled;
-        }
-
-        private static string Label(string path)
-        {
-            GameObject label = Find(path);
-            Assert.True(label != null, "no " + path);
-            return label.GetComponent<Text>().text;
-        }
-
-        private static bool Toast(string key)
-        {
-            string text = LanguageManager.GetLanguage(key);
-            return GameEntry.UI.GetUIForm<UITips>().GetComponentsInChildren<Text>().Any(label => label.text == text);
-        }
-
-        // Waits until the map's reveals are over (UIUnlock takes the input meanwhile).
-        private static void Settle(Game game)
-        {
-            game.Wait(3);
-            game.StepUntil(() => GameEntry.UI.UIEventEnabled, "the map's unlock notices");
-        }
-
-        // Clicks a story through to its end, taking the first option at a selection.
-        private static void PlayStory(Game game)
-        {
-            game.StepUntil(() => GameEntry.UI.IsUIOpened<UIPlot>(), "the story");
-            game.StepUntil(() =>
-            {
-                if (!GameEntry.UI.IsUIOpened<UIPlot>())
-                {
-                    return true;
-                }
-                if (Shown("UIPlot/img_purple_box"))
-                {
-                    game.Touch("down", "UIPlot/img_purple_box");
-                    game.Wait(0.5f);
-                }
-                else
-                {
-                    game.Touch("click", "UIPlot/img_scenes");
-                    game.Wait(0.2f);
-                }
-                return false;
-            }, "the end of the story", 30);
+            return game.Shown(path) && game.Find(path).GetComponent<Graphic>().enabled;
         }
 
         private static void OpenMap(Game game)
         {
             Assert.Equal("ok", game.Touch("click", "UIMainButton1/btn_city"));
-            game.StepUntil(() => Shown("UILevel1/img_bubble") && Shown("UILevel1/Ben/img_head"), "the level map with Ben");
-            Settle(game);
+            game.StepUntil(() => game.Shown("UILevel1/img_bubble") && game.Shown("UILevel1/Ben/img_head"), "the level map with Ben");
+            game.Settle();
         }
 
         // Ben's icon on the map opens his ball, whose instance button opens his dungeon.
         private static void OpenBensDungeon(Game game)
         {
             Assert.Equal("ok", game.Touch("click", "UILevel1/Ben/img_head"));
-            game.StepUntil(() => Shown("UILevel1/Ben/ball/instance"), "Ben's ball");
+            game.StepUntil(() => game.Shown("UILevel1/Ben/ball/instance"), "Ben's ball");
             game.Wait(0.3f);
             Assert.Equal("ok", game.Touch("click", "UILevel1/Ben/ball/instance"));
             game.StepUntil(() => GameEntry.UI.IsUIOpened<UIInstance>(), "UIInstance");
@@ -163,20 +84,20 @@ namespace Game.Tests
         // Runs the open live set with the given cards of UILiveNpc up to the result; returns how many cards it offered.
         private static int PlayLive(Game game, params int[] cards)
         {
-            game.StepUntil(() => Shown("UILiveSelect/btn_ready"), "the ready button");
+            game.StepUntil(() => game.Shown("UILiveSelect/btn_ready"), "the ready button");
             Assert.Equal("ok", game.Touch("click", "UILiveSelect/btn_ready"));
-            game.StepUntil(() => Shown("UILiveDesc/btn_select"), "UILiveDesc");
+            game.StepUntil(() => game.Shown("UILiveDesc/btn_select"), "UILiveDesc");
             game.Wait(0.5f);
             game.Touch("click", "UILiveDesc/btn_select");
-            game.StepUntil(() => Shown("UILiveNpc/head(Clone)"), "UILiveNpc's cards");
+            game.StepUntil(() => game.Shown("UILiveNpc/head(Clone)"), "UILiveNpc's cards");
             game.Wait(0.1f);
-            int offered = Enumerable.Range(0, 4).Count(i => Shown($"UILiveNpc/head(Clone)[{i}]"));
+            int offered = Enumerable.Range(0, 4).Count(i => game.Shown($"UILiveNpc/head(Clone)[{i}]"));
             foreach (int card in cards)
             {
                 game.Touch("click", $"UILiveNpc/head(Clone)[{card}]/img_npc");
             }
             game.Touch("click", "UILiveNpc/btn_live");
-            game.StepUntil(() => Shown("UILive/btn_select"), "the end of the live", 40);
+            game.StepUntil(() => game.Shown("UILive/btn_select"), "the end of the live", 40);
             game.Touch("click", "UILive/btn_select");
             return offered;
         }
@@ -185,7 +106,6 @@ namespace Game.Tests
         public void TheChapterStoryOpensOnceLevelOneIsClearedAndItsPlayOpensTheDungeonsLevels()
         {
             using (var game = new Game())
-            using (var log = new ErrorLog())
             using (var results = new Answered<DalveTec.Dungeon.ResultResponse>())
             using (var syncs = new Answered<DalveTec.Dungeon.SyncResponse>())
             {
@@ -194,11 +114,11 @@ namespace Game.Tests
 
                 // Level 1 not cleared yet: the page shows the chapter story, its button disabled, and the condition.
                 OpenBensDungeon(game);
-                Assert.Equal(LanguageManager.GetLanguage("dungeon_1_name"), Label("UIInstance/txt_chapter_name"));
-                Assert.Equal(LanguageManager.GetLanguage("level_101_name"), Label("UIInstance/group4/txt_storyline_name"));
-                Assert.Equal(LanguageManager.GetLanguage("70000", 1, 1), Label("UIInstance/group4/txt_storyline"));
-                Assert.False(Find("UIInstance/btn_play_big").GetComponent<Button>().interactable);
-                Assert.False(Shown("UIInstance/group2"));
+                Assert.Equal(LanguageManager.GetLanguage("dungeon_1_name"), game.Label("UIInstance/txt_chapter_name"));
+                Assert.Equal(LanguageManager.GetLanguage("level_101_name"), game.Label("UIInstance/group4/txt_storyline_name"));
+                Assert.Equal(LanguageManager.GetLanguage("70000", 1, 1), game.Label("UIInstance/group4/txt_storyline"));
+                Assert.False(game.Find("UIInstance/btn_play_big").GetComponent<Button>().interactable);
+                Assert.False(game.Shown("UIInstance/group2"));
                 game.Touch("click", "UIInstance/btn_play_big");
                 game.Wait(0.5f);
                 Assert.False(GameEntry.UI.IsUIOpened<UIPlot>());
@@ -207,30 +127,30 @@ namespace Game.Tests
 
                 // Level 1 cleared: the story is open; playing it sends its result at once and opens the levels.
                 game.Touch("click", "UILevel1/img_bubble");
-                PlayStory(game);
-                game.StepUntil(() => Label("UILevel1/txt_show") == "Chapter 1: Going Live 1-2", "the map of level 2");
-                Settle(game);
+                game.PlayStory();
+                game.StepUntil(() => game.Label("UILevel1/txt_show") == "Chapter 1: Going Live 1-2", "the map of level 2");
+                game.Settle();
                 OpenBensDungeon(game);
-                Assert.Equal(LanguageManager.GetLanguage("level_101_desc"), Label("UIInstance/group4/txt_storyline"));
-                Assert.True(Find("UIInstance/btn_play_big").GetComponent<Button>().interactable);
+                Assert.Equal(LanguageManager.GetLanguage("level_101_desc"), game.Label("UIInstance/group4/txt_storyline"));
+                Assert.True(game.Find("UIInstance/btn_play_big").GetComponent<Button>().interactable);
                 game.Touch("click", "UIInstance/btn_play_big");
                 game.StepUntil(() => results.Responses.Count == 1, "Dungeon/result of the chapter story");
                 Assert.True(GameEntry.UI.IsUIOpened<UIPlot>());
                 Assert.Equal(new[] { 101, 3 }, new[] { results.Responses[0].request.id, results.Responses[0].request.finalStar });
-                PlayStory(game);
+                game.PlayStory();
 
                 game.StepUntil(() => syncs.Responses.Count == 1, "Dungeon/sync");
                 game.Wait(0.1f);
-                Assert.False(Shown("UIInstance/group4"));
-                Assert.Equal("1-1", Label("UIInstance/instance1(Clone)/txt_chapter"));
-                Assert.Equal("1", Label("UIInstance/instance1(Clone)/txt_hp2"));
-                Assert.False(Drawn("UIInstance/instance1(Clone)/img_lock_big"));
-                Assert.False(Drawn("UIInstance/instance1(Clone)/img_like"));
-                Assert.Equal("6", Label("UIInstance/instance2(Clone)/txt_hp2"));
-                Assert.True(Drawn("UIInstance/instance2(Clone)/img_lock_big"));
+                Assert.False(game.Shown("UIInstance/group4"));
+                Assert.Equal("1-1", game.Label("UIInstance/instance1(Clone)/txt_chapter"));
+                Assert.Equal("1", game.Label("UIInstance/instance1(Clone)/txt_hp2"));
+                Assert.False(Drawn(game, "UIInstance/instance1(Clone)/img_lock_big"));
+                Assert.False(Drawn(game, "UIInstance/instance1(Clone)/img_like"));
+                Assert.Equal("6", game.Label("UIInstance/instance2(Clone)/txt_hp2"));
+                Assert.True(Drawn(game, "UIInstance/instance2(Clone)/img_lock_big"));
                 Assert.Equal(2, GameEntry.Data.GetData<DungeonData>().GetDungeonLevel(102).challengeTimeLeft);
-                Assert.True(Shown("UIInstance/chapter2(Clone)/btn_play"));
-                log.AssertClean();
+                Assert.True(game.Shown("UIInstance/chapter2(Clone)/btn_play"));
+                game.AssertNoErrors();
             }
         }
 
@@ -238,7 +158,6 @@ namespace Game.Tests
         public void ALevelShowsItsRewardsAndChallengesAndPlaysBensCardsToTheRewardThenAgainToAFailure()
         {
             using (var game = new Game())
-            using (var log = new ErrorLog())
             using (var starts = new Answered<DalveTec.Dungeon.StartResponse>())
             using (var results = new Answered<DalveTec.Dungeon.ResultResponse>())
             using (var syncs = new Answered<DalveTec.Dungeon.SyncResponse>())
@@ -250,14 +169,14 @@ namespace Game.Tests
 
                 // The live set of 102 with its rewards (RewardConfig 5202) and both challenges; no sweep before two stars.
                 game.Touch("click", "UIInstance/instance1(Clone)/img_touch");
-                game.StepUntil(() => Shown("UILiveSelect/btn_ready") && Shown("UILiveSelect/spoils1(Clone)[2]/UIPublicIconItem(Clone)"), "the live set of level 102");
+                game.StepUntil(() => game.Shown("UILiveSelect/btn_ready") && game.Shown("UILiveSelect/spoils1(Clone)[2]/UIPublicIconItem(Clone)"), "the live set of level 102");
                 Assert.True(GameEntry.UI.IsUIOpened<UIShadow>() && GameEntry.UI.IsUIOpened<UILiveScene>() && GameEntry.UI.IsUIOpened<UILiveLike>());
-                Assert.Equal(LanguageManager.GetLanguage("level_102_live"), Label("UILiveSelect/txt_taskname1"));
-                Assert.Equal("1", Label("UILiveSelect/txt_hp"));
-                Assert.Equal("2/2", Label("UILiveSelect/txt_todaynumber"));
-                Assert.Equal("5/5", Label("UILiveSelect/txt_hp1"));
-                Assert.False(Shown("UILiveSelect/btn_instant"));
-                Assert.True(Shown("UILiveSelect/txt_turns"));
+                Assert.Equal(LanguageManager.GetLanguage("level_102_live"), game.Label("UILiveSelect/txt_taskname1"));
+                Assert.Equal("1", game.Label("UILiveSelect/txt_hp"));
+                Assert.Equal("2/2", game.Label("UILiveSelect/txt_todaynumber"));
+                Assert.Equal("5/5", game.Label("UILiveSelect/txt_hp1"));
+                Assert.False(game.Shown("UILiveSelect/btn_instant"));
+                Assert.True(game.Shown("UILiveSelect/txt_turns"));
 
                 // Only Ben's two cards are there; 1003 alone makes three stars.
                 Assert.Equal(2, PlayLive(game, 0));
@@ -265,19 +184,19 @@ namespace Game.Tests
                 Assert.Equal(102, Assert.Single(starts.Responses).request.id);
                 Assert.Equal(new List<int> { 1003 }, starts.Responses[0].request.appendCards);
                 Assert.Equal(new[] { 102, 3 }, new[] { results.Responses[0].request.id, results.Responses[0].request.finalStar });
-                game.StepUntil(() => syncs.Responses.Count == 1 && Shown("UILiveReward/btn_again"), "Dungeon/sync and the again button");
-                game.StepUntil(() => Shown("UILiveReward/spoils1(Clone)[4]/txt_count"), "the rewards");
-                Assert.Equal(new[] { "300", "2", "100", "2", "1" }, Enumerable.Range(0, 5).Select(i => Label($"UILiveReward/spoils1(Clone)[{i}]/txt_count")));
-                game.StepUntil(() => Label("UILiveReward/headbig(Clone)/txt_levelup") == "+80", "the card's exp");
+                game.StepUntil(() => syncs.Responses.Count == 1 && game.Shown("UILiveReward/btn_again"), "Dungeon/sync and the again button");
+                game.StepUntil(() => game.Shown("UILiveReward/spoils1(Clone)[4]/txt_count"), "the rewards");
+                Assert.Equal(new[] { "300", "2", "100", "2", "1" }, Enumerable.Range(0, 5).Select(i => game.Label($"UILiveReward/spoils1(Clone)[{i}]/txt_count")));
+                game.StepUntil(() => game.Label("UILiveReward/headbig(Clone)/txt_levelup") == "+80", "the card's exp");
                 LevelInfo level = GameEntry.Data.GetData<DungeonData>().GetDungeonLevel(102);
                 Assert.Equal(new[] { 3, 1 }, new[] { level.historyStar, level.challengeTimeLeft });
                 Assert.Equal(RewardState.waitReceived, level.firstRewardState);
 
                 // Again with a challenge left: the set again, now with the sweep; 1001 alone is too weak for a star.
                 game.Touch("click", "UILiveReward/btn_again");
-                game.StepUntil(() => Shown("UILiveSelect/btn_ready") && Shown("UILiveSelect/spoils1(Clone)[2]/UIPublicIconItem(Clone)"), "the live set again with its rewards");
-                Assert.Equal("1/2", Label("UILiveSelect/txt_todaynumber"));
-                Assert.True(Shown("UILiveSelect/btn_instant"));
+                game.StepUntil(() => game.Shown("UILiveSelect/btn_ready") && game.Shown("UILiveSelect/spoils1(Clone)[2]/UIPublicIconItem(Clone)"), "the live set again with its rewards");
+                Assert.Equal("1/2", game.Label("UILiveSelect/txt_todaynumber"));
+                Assert.True(game.Shown("UILiveSelect/btn_instant"));
                 PlayLive(game, 1);
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UILiveFail>(), "UILiveFail");
                 Assert.Equal(new[] { 102, 0 }, new[] { results.Responses[1].request.id, results.Responses[1].request.finalStar });
@@ -285,7 +204,7 @@ namespace Game.Tests
                 game.Touch("click", "UILiveFail/btn_done");
                 game.StepUntil(() => !GameEntry.UI.IsUIOpened<UILiveScene>() && !GameEntry.UI.IsUIOpened<UIShadow>(), "the live to close");
                 Assert.True(GameEntry.UI.IsUIOpened<UIInstance>());
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 
@@ -293,7 +212,6 @@ namespace Game.Tests
         public void ALevelNeedsItsDungeonVitThenACardOfTheRole()
         {
             using (var game = new Game())
-            using (var log = new ErrorLog())
             {
                 // A player who owns none of Ben's cards.
                 ServerState(game, StoryPlayed, "[{\"id\":1102,\"star\":1,\"level\":10,\"exp\":5500,\"stage\":1,\"ownRewardStars\":\"\",\"preEventUnlock\":0}]");
@@ -303,12 +221,12 @@ namespace Game.Tests
 
                 // 103 costs 6 dungeon vit of the 5 the player has; 102 costs 1, but there is no card of Ben to play it.
                 game.Touch("click", "UIInstance/instance2(Clone)/img_touch");
-                game.StepUntil(() => Toast("dugeon_vit_insufficient"), "the dungeon vit toast");
+                game.StepUntil(() => game.Toast(LanguageManager.GetLanguage("dugeon_vit_insufficient")), "the dungeon vit toast");
                 game.Touch("click", "UIInstance/instance1(Clone)/img_touch");
-                game.StepUntil(() => Toast("Dungeon_NoMemory"), "the no-card toast");
+                game.StepUntil(() => game.Toast(LanguageManager.GetLanguage("Dungeon_NoMemory")), "the no-card toast");
                 game.Wait(0.5f);
                 Assert.False(GameEntry.UI.IsUIOpened<UILiveSelect>() || GameEntry.UI.IsUIOpened<UILiveScene>());
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 
@@ -316,7 +234,6 @@ namespace Game.Tests
         public void SweepingAThreeStarLevelSendsItsHistoryAndShowsTheRewardUntilNoChallengeIsLeft()
         {
             using (var game = new Game())
-            using (var log = new ErrorLog())
             using (var results = new Answered<DalveTec.Dungeon.ResultResponse>())
             using (var syncs = new Answered<DalveTec.Dungeon.SyncResponse>())
             {
@@ -325,37 +242,37 @@ namespace Game.Tests
                 game.EnterHub();
                 OpenMap(game);
                 OpenBensDungeon(game);
-                Assert.Equal(3, Enumerable.Range(0, 3).Count(i => Drawn($"UIInstance/instance1(Clone)/img_like[{i}]")));
+                Assert.Equal(3, Enumerable.Range(0, 3).Count(i => Drawn(game, $"UIInstance/instance1(Clone)/img_like[{i}]")));
 
                 game.Touch("click", "UIInstance/instance1(Clone)/img_touch");
-                game.StepUntil(() => Shown("UILiveSelect/btn_ready"), "the live set of level 102");
-                Assert.True(Shown("UILiveSelect/btn_instant"));
-                Assert.False(Shown("UILiveSelect/txt_turns"));
+                game.StepUntil(() => game.Shown("UILiveSelect/btn_ready"), "the live set of level 102");
+                Assert.True(game.Shown("UILiveSelect/btn_instant"));
+                Assert.False(game.Shown("UILiveSelect/txt_turns"));
                 game.Touch("click", "UILiveSelect/btn_instant");
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UILiveReward>(), "UILiveReward of the sweep");
                 DalveTec.Dungeon.ResultRequest sweep = Assert.Single(results.Responses).request;
                 Assert.Equal(new[] { 102, 2648, 3 }, new[] { sweep.id, sweep.finalViewer, sweep.finalStar });
                 Assert.Equal(LevelOperationType.SweepOnce, sweep.opType);
                 Assert.False(GameEntry.UI.IsUIOpened<UILiveSelect>() || GameEntry.UI.IsUIOpened<UILive>());
-                game.StepUntil(() => Shown("UILiveReward/spoils1(Clone)[4]/txt_count") && syncs.Responses.Count == 1, "the rewards and Dungeon/sync");
+                game.StepUntil(() => game.Shown("UILiveReward/spoils1(Clone)[4]/txt_count") && syncs.Responses.Count == 1, "the rewards and Dungeon/sync");
                 Assert.Equal(0, GameEntry.Data.GetData<DungeonData>().GetDungeonLevel(102).challengeTimeLeft);
 
                 // No challenge left: again closes the live, and the set refuses both the sweep and the live.
-                game.StepUntil(() => Shown("UILiveReward/btn_again"), "the again button");
+                game.StepUntil(() => game.Shown("UILiveReward/btn_again"), "the again button");
                 game.Touch("click", "UILiveReward/btn_again");
-                game.StepUntil(() => Toast("dungeon_live_insufficient") && !GameEntry.UI.IsUIOpened<UILiveScene>(), "the toast and the live closed");
+                game.StepUntil(() => game.Toast(LanguageManager.GetLanguage("dungeon_live_insufficient")) && !GameEntry.UI.IsUIOpened<UILiveScene>(), "the toast and the live closed");
                 game.Wait(3);
                 game.Touch("click", "UIInstance/instance1(Clone)/img_touch");
-                game.StepUntil(() => Shown("UILiveSelect/btn_ready"), "the live set of level 102 again");
-                Assert.Equal("0/2", Label("UILiveSelect/txt_todaynumber"));
+                game.StepUntil(() => game.Shown("UILiveSelect/btn_ready"), "the live set of level 102 again");
+                Assert.Equal("0/2", game.Label("UILiveSelect/txt_todaynumber"));
                 game.Touch("click", "UILiveSelect/btn_instant");
-                game.StepUntil(() => Toast("dungeon_live_insufficient"), "the sweep's toast");
+                game.StepUntil(() => game.Toast(LanguageManager.GetLanguage("dungeon_live_insufficient")), "the sweep's toast");
                 game.Touch("click", "UILiveSelect/btn_ready");
                 game.Wait(0.5f);
                 Assert.Single(results.Responses);
                 Assert.True(GameEntry.UI.IsUIOpened<UILiveSelect>());
                 Assert.False(GameEntry.UI.IsUIOpened<UILiveDesc>());
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 
@@ -363,7 +280,6 @@ namespace Game.Tests
         public void AWaitingFirstClearRewardIsReceivedOnAPressAndOtherwiseHeldToPreview()
         {
             using (var game = new Game())
-            using (var log = new ErrorLog())
             using (var received = new Answered<DalveTec.Dungeon.ReceiveFirstRewardResponse>())
             {
                 ServerState(game, "[{\"id\":101,\"historyStar\":3},{\"id\":102,\"historyStar\":2,\"challengeTimeLeft\":1,\"firstRewardState\":1},"
@@ -374,35 +290,35 @@ namespace Game.Tests
                 OpenBensDungeon(game);
 
                 // 103's first-clear reward is not earned yet: holding its icon previews clear_reward 5211.
-                Assert.True(Drawn("UIInstance/instance2(Clone)/img_reward"));
+                Assert.True(Drawn(game, "UIInstance/instance2(Clone)/img_reward"));
                 game.Touch("down", "UIInstance/instance2(Clone)/img_reward");
-                game.StepUntil(() => Shown("UIInstance/group7/UIPublicIconItem(Clone)(Clone)[1]"), "the preview");
-                Assert.Equal(LanguageManager.GetLanguage("dungeon_first_ward"), Label("UIInstance/group7/txt_first"));
-                Assert.Equal("80", Label("UIInstance/group7/UIPublicIconItem(Clone)(Clone)[0]/txt_count"));
+                game.StepUntil(() => game.Shown("UIInstance/group7/UIPublicIconItem(Clone)(Clone)[1]"), "the preview");
+                Assert.Equal(LanguageManager.GetLanguage("dungeon_first_ward"), game.Label("UIInstance/group7/txt_first"));
+                Assert.Equal("80", game.Label("UIInstance/group7/UIPublicIconItem(Clone)(Clone)[0]/txt_count"));
                 game.Touch("up", "UIInstance/instance2(Clone)/img_reward");
-                Assert.False(Shown("UIInstance/group7"));
+                Assert.False(game.Shown("UIInstance/group7"));
                 Assert.Empty(received.Responses);
 
                 // 102's waits: a press receives it and shows what came.
-                Assert.True(Drawn("UIInstance/instance1(Clone)/img_reward"));
+                Assert.True(Drawn(game, "UIInstance/instance1(Clone)/img_reward"));
                 game.Touch("down", "UIInstance/instance1(Clone)/img_reward");
-                game.StepUntil(() => received.Responses.Count == 1 && Shown("UIInstance/group7/UIPublicIconItem(Clone)(Clone)[1]"), "the received reward");
+                game.StepUntil(() => received.Responses.Count == 1 && game.Shown("UIInstance/group7/UIPublicIconItem(Clone)(Clone)[1]"), "the received reward");
                 Assert.Equal(102, received.Responses[0].request.id);
-                Assert.Equal(LanguageManager.GetLanguage("dungeon_get_first_ward"), Label("UIInstance/group7/txt_first"));
-                Assert.Equal(new[] { "50", "5" }, Enumerable.Range(0, 2).Select(i => Label($"UIInstance/group7/UIPublicIconItem(Clone)(Clone)[{i}]/txt_count")));
+                Assert.Equal(LanguageManager.GetLanguage("dungeon_get_first_ward"), game.Label("UIInstance/group7/txt_first"));
+                Assert.Equal(new[] { "50", "5" }, Enumerable.Range(0, 2).Select(i => game.Label($"UIInstance/group7/UIPublicIconItem(Clone)(Clone)[{i}]/txt_count")));
                 Assert.Equal(diamonds + 50, GameEntry.Data.GetData<ItemData>().GetItemCount(10002));
                 Assert.Equal(RewardState.finish, GameEntry.Data.GetData<DungeonData>().GetDungeonLevel(102).firstRewardState);
-                Assert.False(Drawn("UIInstance/instance1(Clone)/img_reward"));
+                Assert.False(Drawn(game, "UIInstance/instance1(Clone)/img_reward"));
 
                 // The tip closes on its background; the received icon takes no press any more.
                 game.Touch("up", "UIInstance/instance1(Clone)/img_reward");
                 game.Touch("click", "UIInstance/group7/img_black");
-                Assert.False(Shown("UIInstance/group7"));
+                Assert.False(game.Shown("UIInstance/group7"));
                 game.Touch("down", "UIInstance/instance1(Clone)/img_reward");
                 game.Wait(0.5f);
                 Assert.Single(received.Responses);
-                Assert.False(Shown("UIInstance/group7"));
-                log.AssertClean();
+                Assert.False(game.Shown("UIInstance/group7"));
+                game.AssertNoErrors();
             }
         }
 
@@ -410,7 +326,6 @@ namespace Game.Tests
         public void AChallengeIsBoughtAtNoneLeftAndCountsOnTheSet()
         {
             using (var game = new Game())
-            using (var log = new ErrorLog())
             using (var bought = new Answered<DalveTec.User.SubstitutionResponse>())
             {
                 ServerState(game, "[{\"id\":101,\"historyStar\":3},{\"id\":102,\"historyStar\":3,\"challengeTimeLeft\":0,\"firstRewardState\":2}]");
@@ -419,17 +334,17 @@ namespace Game.Tests
                 OpenMap(game);
                 OpenBensDungeon(game);
                 game.Touch("click", "UIInstance/instance1(Clone)/img_touch");
-                game.StepUntil(() => Shown("UILiveSelect/btn_today"), "the challenges of level 102");
-                Assert.Equal("0/2", Label("UILiveSelect/txt_todaynumber"));
+                game.StepUntil(() => game.Shown("UILiveSelect/btn_today"), "the challenges of level 102");
+                Assert.Equal("0/2", game.Label("UILiveSelect/txt_todaynumber"));
 
                 // Store 4 sells one challenge (PayConfig 5: 20 diamonds), bought 0 of 3 times today.
                 game.Touch("click", "UILiveSelect/btn_today");
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UIDialogOkCancle>(), "the buy dialog");
                 game.Wait(0.1f);
                 Assert.Equal(LanguageManager.GetLanguage("buy_tips", 20, LanguageManager.GetLanguage("item_diamond_name"), 1,
-                    LanguageManager.GetLanguage("item_dungeon_count_name"), 0, 3), Label("UIDialogOkCancle/txt_after"));
+                    LanguageManager.GetLanguage("item_dungeon_count_name"), 0, 3), game.Label("UIDialogOkCancle/txt_after"));
                 game.Touch("click", "UIDialogOkCancle/btn_agree");
-                game.StepUntil(() => bought.Responses.Count == 1 && Label("UILiveSelect/txt_todaynumber") == "1/2", "the bought challenge");
+                game.StepUntil(() => bought.Responses.Count == 1 && game.Label("UILiveSelect/txt_todaynumber") == "1/2", "the bought challenge");
                 DalveTec.User.SubstitutionRequest request = bought.Responses[0].request;
                 Assert.Equal(new[] { 4, 5, 102 }, new[] { request.storeId, request.payId, request.dungeonId });
                 Assert.Equal(1, GameEntry.Data.GetData<DungeonData>().GetDungeonLevel(102).challengeTimeLeft);
@@ -438,13 +353,13 @@ namespace Game.Tests
                 game.StepUntil(() => GameEntry.UI.GetUIForm<UITips>().GetComponentsInChildren<Text>().Any(t => t.text == succeed), "the toast");
 
                 // With a challenge left the live goes on, and the buy button takes no touch.
-                Assert.False(Drawn("UILiveSelect/btn_today"));
+                Assert.False(Drawn(game, "UILiveSelect/btn_today"));
                 game.Touch("click", "UILiveSelect/btn_today");
                 game.Wait(0.5f);
                 Assert.False(GameEntry.UI.IsUIOpened<UIDialogOkCancle>());
                 game.Touch("click", "UILiveSelect/btn_ready");
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UILiveDesc>(), "UILiveDesc");
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 

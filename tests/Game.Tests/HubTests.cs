@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Config;
@@ -26,29 +25,6 @@ namespace Game.Tests
     /// </summary>
     public class HubTests
     {
-        /// <summary>Collects the ERROR lines of the log while a job runs.</summary>
-        private sealed class ErrorLog : IDisposable
-        {
-            private readonly TextWriter m_old = Console.Error;
-            private readonly StringWriter m_text = new StringWriter();
-
-            public ErrorLog()
-            {
-                Console.SetError(TextWriter.Synchronized(m_text));
-            }
-
-            public void AssertClean()
-            {
-                Assert.DoesNotContain("ERROR", m_text.ToString());
-            }
-
-            public void Dispose()
-            {
-                Console.SetError(m_old);
-                m_old.Write(m_text.ToString());
-            }
-        }
-
         /// <summary>Records the events of one id that the game fires.</summary>
         private sealed class Fired<T> : IDisposable where T : GameEventArgs
         {
@@ -108,7 +84,6 @@ namespace Game.Tests
         [Fact]
         public void HubShowsThePlayerTheResourceBarAndTheUnlockedButtonsWithRedDotsThatOpenTheirForms()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             {
                 game.EnterHub();
@@ -161,14 +136,13 @@ namespace Game.Tests
                     form().Close();
                     game.Wait(0.1f);
                 }
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 
         [Fact]
         public void FunctionsUnlockedOnTheHubAreSavedAndTheMapRevealsTheNewRole()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             using (var saved = new Fired<CommonEventArgs<SyncCustomResponse>>(CommonEventArgs<SyncCustomResponse>.EventId))
             {
@@ -187,7 +161,7 @@ namespace Game.Tests
                     Assert.Contains(notices.Events, n => n.noticeContent.m_NnoticeType == GameNotice.NoticeType.Unlock);
                 }
                 Assert.Equal("Ben", Text(game.Form<UIUnlock>(), "txt_npc_name"));
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 
@@ -214,7 +188,6 @@ namespace Game.Tests
         [Fact]
         public void TheGuideHighlightsItsNodeGoesToTheNextStepOnAClickAndPushesTheFinishedStep()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             using (var pushed = new Fired<CommonEventArgs<PushGuideStepResponse>>(CommonEventArgs<PushGuideStepResponse>.EventId))
             {
@@ -237,7 +210,7 @@ namespace Game.Tests
                 Assert.Equal(2, pushed.Events[0].data.request.guideId);
                 Assert.True(GameEntry.Data.GetData<GuideData>().FindGuideInfoIsExistById(2));
                 Assert.False(help.m_imgBg.gameObject.activeSelf);
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 
@@ -249,7 +222,6 @@ namespace Game.Tests
         [Fact]
         public void NoticesShowInTheirFormsOneAfterAnother()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             {
                 game.EnterHub();
@@ -294,8 +266,8 @@ namespace Game.Tests
                 game.StepUntil(() => GameEntry.Data.GetData<RoleData>().FindRoleInfoByRoleId(3).fileStar > stars, "Noah's file stars", 10);
                 Assert.Equal(LanguageText("role_noah"), star.m_roleName.text);
 
-                game.StepUntil(() => game.Form<UITips>().GetComponentsInChildren<Text>().Any(t => t.text == "last"), "the last toast", 10);
-                log.AssertClean();
+                game.StepUntil(() => game.Toast("last"), "the last toast", 10);
+                game.AssertNoErrors();
             }
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Config;
@@ -10,7 +9,6 @@ using DalveTec.Language;
 using DalveTec.UI;
 using DalveTec.User;
 using GarviRio;
-using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
@@ -23,82 +21,11 @@ namespace Game.Tests
     /// </summary>
     public class LiveTests
     {
-        /// <summary>Collects the ERROR lines of the log while a job runs.</summary>
-        private sealed class ErrorLog : IDisposable
-        {
-            private readonly TextWriter m_old = Console.Error;
-            private readonly StringWriter m_text = new StringWriter();
-
-            public ErrorLog()
-            {
-                Console.SetError(TextWriter.Synchronized(m_text));
-            }
-
-            public void AssertClean()
-            {
-                Assert.DoesNotContain("ERROR", m_text.ToString());
-            }
-
-            public void Dispose()
-            {
-                Console.SetError(m_old);
-                m_old.Write(m_text.ToString());
-            }
-        }
-
-        private static string Label(string path)
-        {
-            GameObject label = UnityPlayer.Program.Find(path);
-            Assert.True(label != null, "no " + path);
-            return label.GetComponent<Text>().text;
-        }
-
-        private static bool Shown(string path)
-        {
-            return UnityPlayer.Program.Find(path) != null;
-        }
-
-        private static void Answer(string url, string data)
-        {
-            new HttpChannelHelper().HandleResponse(null, url, "{\"errno\":0,\"errmsg\":\"\",\"data\":" + data + "}");
-        }
-
-        // Clicks a story through to its end, taking the first option at a selection.
-        private static void PlayStory(Game game)
-        {
-            game.StepUntil(() => GameEntry.UI.IsUIOpened<UIPlot>(), "the story");
-            game.StepUntil(() =>
-            {
-                if (!GameEntry.UI.IsUIOpened<UIPlot>())
-                {
-                    return true;
-                }
-                if (Shown("UIPlot/img_purple_box"))
-                {
-                    game.Touch("down", "UIPlot/img_purple_box");
-                    game.Wait(0.5f);
-                }
-                else
-                {
-                    game.Touch("click", "UIPlot/img_scenes");
-                    game.Wait(0.2f);
-                }
-                return false;
-            }, "the end of the story", 30);
-        }
-
         private static void OpenMap(Game game)
         {
             Assert.Equal("ok", game.Touch("click", "UIMainButton1/btn_city"));
-            game.StepUntil(() => Shown("UILevel1/img_bubble"), "the level map");
-            Settle(game);
-        }
-
-        // Lets the map show what it unlocks (UIUnlock takes the input meanwhile).
-        private static void Settle(Game game)
-        {
-            game.Wait(3);
-            game.StepUntil(() => GameEntry.UI.UIEventEnabled, "the map's unlock notices");
+            game.StepUntil(() => game.Present("UILevel1/img_bubble"), "the level map");
+            game.Settle();
         }
 
         // The live set of level 2 as UILevel1 opens it, for the rules of a single form.
@@ -116,7 +43,7 @@ namespace Game.Tests
         // Opens the live set of level 2 the way UILevel1 does, the player having cleared level 1.
         private static void OpenLiveSet(Game game)
         {
-            Answer("Level/sync", "{\"list\":[{\"id\":1,\"historyStar\":3},{\"id\":2,\"historyStar\":0}]}");
+            game.Answer("Level/sync", "{\"list\":[{\"id\":1,\"historyStar\":3},{\"id\":2,\"historyStar\":0}]}");
             game.Wait(0.1f);
             LevelData levels = GameEntry.Data.GetData<LevelData>();
             var param = new UILiveParam() { m_curLiveType = UILiveType.level, m_levelChapterConfig = levels.NewChapterConfig, m_levelConfig = levels.NewLevelConfig, m_levelInfo = levels.NewLevelInfo };
@@ -138,7 +65,6 @@ namespace Game.Tests
         public void ALiveLevelGoesFromItsBubbleThroughCardsAndAGiftToTheStarRewards()
         {
             using (var game = new Game())
-            using (var log = new ErrorLog())
             {
                 game.EnterHub();
                 var results = new List<DalveTec.Level.ResultRequest>();
@@ -151,43 +77,43 @@ namespace Game.Tests
                 // Level 1 (a story) first, then the bubble of level 2 plays the pre-live story and opens the live set.
                 OpenMap(game);
                 game.Touch("click", "UILevel1/img_bubble");
-                PlayStory(game);
-                game.StepUntil(() => Label("UILevel1/txt_show") == "Chapter 1: Going Live 1-2", "the map of level 2");
-                Settle(game);
+                game.PlayStory();
+                game.StepUntil(() => game.Label("UILevel1/txt_show") == "Chapter 1: Going Live 1-2", "the map of level 2");
+                game.Settle();
                 game.Touch("click", "UILevel1/img_bubble");
-                PlayStory(game);
+                game.PlayStory();
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UISelect>(), "the live set");
                 Assert.True(GameEntry.UI.IsUIOpened<UIShadow>() && GameEntry.UI.IsUIOpened<UILiveScene>() && GameEntry.UI.IsUIOpened<UILiveLike>());
-                Assert.Equal(LanguageManager.GetLanguage("level_2_live"), Label("UISelect/txt_taskname1"));
+                Assert.Equal(LanguageManager.GetLanguage("level_2_live"), game.Label("UISelect/txt_taskname1"));
                 game.Touch("down", "UILiveLike/like(Clone)[2]/image_3");
-                Assert.Equal("30", Label("UILiveLike/group2/spoils1(Clone)/txt_spoilsnumber1"));
+                Assert.Equal("30", game.Label("UILiveLike/group2/spoils1(Clone)/txt_spoilsnumber1"));
                 game.Touch("up", "UILiveLike/like(Clone)[2]/image_3");
-                Assert.False(Shown("UILiveLike/group2"));
+                Assert.False(game.Present("UILiveLike/group2"));
 
                 // The level's attributes, its two favourites and the base score 1.5×10 + 10 + 10 + 0.5×10.
                 game.Touch("click", "UISelect/btn_ready");
-                game.StepUntil(() => Shown("UILiveDesc/number") && Label("UILiveDesc/txt_number") == "+40", "the base score");
-                Assert.Equal("10", Label("UILiveDesc/charm/text_0"));
+                game.StepUntil(() => game.Present("UILiveDesc/number") && game.Label("UILiveDesc/txt_number") == "+40", "the base score");
+                Assert.Equal("10", game.Label("UILiveDesc/charm/text_0"));
                 Assert.True(UnityPlayer.Program.Find("UILiveDesc/charm").GetComponent<Toggle>().isOn);
                 Assert.True(UnityPlayer.Program.Find("UILiveDesc/skill").GetComponent<Toggle>().isOn);
                 Assert.False(UnityPlayer.Program.Find("UILiveDesc/humor").GetComponent<Toggle>().isOn);
-                game.StepUntil(() => Label("UILiveLike/txt_number") == "40", "the base score on the like bar");
+                game.StepUntil(() => game.Label("UILiveLike/txt_number") == "40", "the base score on the like bar");
 
                 // The owned cards, strongest first; a held card shows its stats; two clicks fill two slots.
                 game.Touch("click", "UILiveDesc/btn_select");
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UILiveNpc>(), "UILiveNpc after the scene's animation");
                 game.Wait(0.1f);
-                Assert.Equal(new[] { "60", "10", "1" }, Enumerable.Range(0, 3).Select(i => Label($"UILiveNpc/head(Clone)[{i}]/txt_lv_number2")));
+                Assert.Equal(new[] { "60", "10", "1" }, Enumerable.Range(0, 3).Select(i => game.Label($"UILiveNpc/head(Clone)[{i}]/txt_lv_number2")));
                 Button live = UnityPlayer.Program.Find("UILiveNpc/btn_live").GetComponent<Button>();
                 Assert.False(live.interactable);
                 game.Touch("down", "UILiveNpc/head(Clone)[1]/img_npc");
                 game.Wait(0.6f);
-                Assert.Equal(new[] { "87", "73", "131", "87" }, new[] { "charm", "skill", "humor", "creative" }.Select(a => Label($"UILiveNpc/group5/txt_{a}number2")));
+                Assert.Equal(new[] { "87", "73", "131", "87" }, new[] { "charm", "skill", "humor", "creative" }.Select(a => game.Label($"UILiveNpc/group5/txt_{a}number2")));
                 game.Touch("up", "UILiveNpc/head(Clone)[1]/img_npc");
-                Assert.False(Shown("UILiveNpc/group5"));
+                Assert.False(game.Present("UILiveNpc/group5"));
                 game.Touch("click", "UILiveNpc/head(Clone)[1]/img_npc");
                 game.Touch("click", "UILiveNpc/head(Clone)[2]/img_npc");
-                Assert.Equal("147", Label("UILiveNpc/txt_charmnumber1"));
+                Assert.Equal("147", game.Label("UILiveNpc/txt_charmnumber1"));
                 Assert.True(live.interactable);
 
                 game.Touch("click", "UILiveNpc/btn_live");
@@ -198,12 +124,12 @@ namespace Game.Tests
                 // Two cards: the timer runs 2 × init_time (4 s); comments come in, and a tapped gift adds 5% of the 600 viewers.
                 game.Wait(4);
                 Assert.InRange(UnityPlayer.Program.Find("UILive/img_greedbar").GetComponent<Image>().fillAmount, 0.45f, 0.55f);
-                game.StepUntil(() => Shown("UILive/group2/gift(Clone)/img_reddot"), "a gift");
-                Assert.True(Shown("UILive/grid_chat/chat(Clone)"));
+                game.StepUntil(() => game.Present("UILive/group2/gift(Clone)/img_reddot"), "a gift");
+                Assert.True(game.Present("UILive/grid_chat/chat(Clone)"));
                 game.Touch("click", "UILive/group2/gift(Clone)/img_reddot");
-                game.StepUntil(() => Label("UILive/txt_score") == "+30", "the gift's viewers");
-                game.StepUntil(() => Shown("UILive/btn_select"), "the end of the live", 40);
-                Assert.Equal("624", Label("UILiveLike/txt_number"));
+                game.StepUntil(() => game.Label("UILive/txt_score") == "+30", "the gift's viewers");
+                game.StepUntil(() => game.Present("UILive/btn_select"), "the end of the live", 40);
+                Assert.Equal("624", game.Label("UILiveLike/txt_number"));
 
                 // 40 + 379 (1102) + 175 (1001) + 30 = 624 of 600: three stars, all three star rewards and the cards' exp.
                 game.Touch("click", "UILive/btn_select");
@@ -212,12 +138,12 @@ namespace Game.Tests
                 DalveTec.Level.ResultRequest result = results[1];
                 Assert.Equal(new[] { 2, 624, 3 }, new[] { result.id, result.finalViewer, result.finalStar });
                 Assert.Equal(3, GameEntry.Data.GetData<LevelData>().FindLevel(2).historyStar);
-                game.StepUntil(() => Shown("UIReward/btn_done"), "the done button", 40);
-                Assert.Equal(new[] { "200", "3", "30" }, Enumerable.Range(0, 3).Select(i => Label($"UIReward/spoils1(Clone)[{i}]/spoils2(Clone)/txt_spoilsnumber1")));
-                Assert.Equal(3, Enumerable.Range(0, 3).Count(i => Shown($"UIReward/spoils1(Clone)[{i}]/spoils2(Clone)/good1")));
-                game.StepUntil(() => Label("UIReward/headbig(Clone)[1]/txt_levelup") == "+100", "the cards' exp");
-                Assert.Equal(new[] { "11", "2" }, Enumerable.Range(0, 2).Select(i => Label($"UIReward/headbig(Clone)[{i}]/txt_cardgradebig")));
-                Assert.Equal("+100", Label("UIReward/headbig(Clone)[0]/txt_levelup"));
+                game.StepUntil(() => game.Present("UIReward/btn_done"), "the done button", 40);
+                Assert.Equal(new[] { "200", "3", "30" }, Enumerable.Range(0, 3).Select(i => game.Label($"UIReward/spoils1(Clone)[{i}]/spoils2(Clone)/txt_spoilsnumber1")));
+                Assert.Equal(3, Enumerable.Range(0, 3).Count(i => game.Present($"UIReward/spoils1(Clone)[{i}]/spoils2(Clone)/good1")));
+                game.StepUntil(() => game.Label("UIReward/headbig(Clone)[1]/txt_levelup") == "+100", "the cards' exp");
+                Assert.Equal(new[] { "11", "2" }, Enumerable.Range(0, 2).Select(i => game.Label($"UIReward/headbig(Clone)[{i}]/txt_cardgradebig")));
+                Assert.Equal("+100", game.Label("UIReward/headbig(Clone)[0]/txt_levelup"));
 
                 // Done closes the live; LevelFinish has the map sync the levels again.
                 int syncs = 0;
@@ -225,8 +151,8 @@ namespace Game.Tests
                 game.Touch("click", "UIReward/btn_done");
                 game.StepUntil(() => LiveClosed() && !GameEntry.UI.IsUIOpened<UIReward>(), "the live to close");
                 game.StepUntil(() => syncs == 1, "Level/sync after LevelFinish");
-                Assert.True(Shown("UILevel1/img_bubble"));
-                log.AssertClean();
+                Assert.True(game.Present("UILevel1/img_bubble"));
+                game.AssertNoErrors();
             }
         }
 
@@ -241,7 +167,7 @@ namespace Game.Tests
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UILiveDesc>(), "UILiveDesc");
                 game.Touch("click", "UILiveDesc/btn_back");
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UIDialogOkCancle>(), "the confirm dialog");
-                Assert.Equal(LanguageManager.GetLanguage("200004"), Label("UIDialogOkCancle/txt_after"));
+                Assert.Equal(LanguageManager.GetLanguage("200004"), game.Label("UIDialogOkCancle/txt_after"));
                 game.Touch("click", "UIDialogOkCancle/btn_cancle");
                 game.Wait(0.5f);
                 Assert.True(GameEntry.UI.IsUIOpened<UILiveDesc>() && GameEntry.UI.IsUIOpened<UILiveScene>());
@@ -257,7 +183,6 @@ namespace Game.Tests
         public void NoStarOpensUILiveFailWhoseDoneClosesTheLive()
         {
             using (var game = new Game())
-            using (var log = new ErrorLog())
             {
                 game.EnterHub();
                 var results = new List<DalveTec.Level.ResultRequest>();
@@ -267,10 +192,10 @@ namespace Game.Tests
                 game.Touch("click", "UISelect/btn_ready");
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UILiveDesc>(), "UILiveDesc");
                 game.Touch("click", "UILiveDesc/btn_select");
-                game.StepUntil(() => Shown("UILiveNpc/head(Clone)[2]"), "the cards");
+                game.StepUntil(() => game.Present("UILiveNpc/head(Clone)[2]"), "the cards");
                 game.Touch("click", "UILiveNpc/head(Clone)[2]/img_npc");
                 game.Touch("click", "UILiveNpc/btn_live");
-                game.StepUntil(() => Shown("UILive/btn_select"), "the end of the live", 40);
+                game.StepUntil(() => game.Present("UILive/btn_select"), "the end of the live", 40);
 
                 // 40 + 175 (1001) = 215 of 600 even with a gift (+30) is under 60%.
                 game.Touch("click", "UILive/btn_select");
@@ -280,7 +205,7 @@ namespace Game.Tests
                 Assert.Equal(0, GameEntry.Data.GetData<LevelData>().FindLevel(2).historyStar);
                 game.Touch("click", "UILiveFail/btn_done");
                 game.StepUntil(LiveClosed, "the live to close");
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 
@@ -294,17 +219,17 @@ namespace Game.Tests
                 var inquiries = new List<int>();
                 GameEntry.Event.Subscribe(CommonEventArgs<QueryPurchaseStatusResponse>.EventId,
                     (sender, e) => inquiries.Add(((CommonEventArgs<QueryPurchaseStatusResponse>)e).data.request.storeId));
-                Answer("Level/sync", "{\"list\":[{\"id\":1,\"historyStar\":3},{\"id\":2,\"historyStar\":0}]}");
+                game.Answer("Level/sync", "{\"list\":[{\"id\":1,\"historyStar\":3},{\"id\":2,\"historyStar\":0}]}");
                 long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-                Answer("User/sync_simple", "{\"UserData\":{\"id\":10001,\"level\":1,\"name\":\"Player\",\"currExp\":0,\"serverTimeStamp\":" + now
+                game.Answer("User/sync_simple", "{\"UserData\":{\"id\":10001,\"level\":1,\"name\":\"Player\",\"currExp\":0,\"serverTimeStamp\":" + now
                     + ",\"viRecoverFinishStamp\":" + (now + 300000L * 58) + ",\"signInInfo\":{\"id\":1,\"status\":0,\"time\":0}}}");
-                game.StepUntil(() => Label("UILevel1/txt_show") == "Chapter 1: Going Live 1-2", "the map of level 2");
-                Settle(game);
+                game.StepUntil(() => game.Label("UILevel1/txt_show") == "Chapter 1: Going Live 1-2", "the map of level 2");
+                game.Settle();
                 Assert.Equal(2, GameEntry.Data.GetData<UserData>().CurrentVit);
 
                 game.Touch("click", "UILevel1/img_bubble");
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UIDialogOkCancle>(), "the vit dialog");
-                Assert.Equal(LanguageManager.GetLanguage("200003"), Label("UIDialogOkCancle/txt_after"));
+                Assert.Equal(LanguageManager.GetLanguage("200003"), game.Label("UIDialogOkCancle/txt_after"));
                 Assert.False(GameEntry.UI.IsUIOpened<UIPlot>() || GameEntry.UI.IsUIOpened<UISelect>());
                 game.Touch("click", "UIDialogOkCancle/btn_agree");
                 game.StepUntil(() => inquiries.Count > 0, "User/queryPurchaseStatus");
@@ -345,13 +270,13 @@ namespace Game.Tests
             {
                 game.EnterHub();
                 UIExt.OpenUIForm<UILiveNpc>(GameEntry.UI, UIGroup.Default, false, Level2());
-                game.StepUntil(() => Shown("UILiveNpc/head(Clone)[2]"), "the cards");
+                game.StepUntil(() => game.Present("UILiveNpc/head(Clone)[2]"), "the cards");
                 var stats = new List<string[]>();
                 for (int i = 0; i < 3; i++)
                 {
                     game.Touch("down", $"UILiveNpc/head(Clone)[{i}]/img_npc");
                     game.Wait(0.6f);
-                    stats.Add(new[] { "charm", "skill", "humor", "creative" }.Select(a => Label($"UILiveNpc/group5/txt_{a}number2")).ToArray());
+                    stats.Add(new[] { "charm", "skill", "humor", "creative" }.Select(a => game.Label($"UILiveNpc/group5/txt_{a}number2")).ToArray());
                     game.Touch("up", $"UILiveNpc/head(Clone)[{i}]/img_npc");
                 }
                 // 1003: 140/110/80/80 × 3.95 (level 60) × 1.5 (5 stars); 1102: 60/50/90/60 × 1.45 (level 10); 1001: as configured.
@@ -369,8 +294,8 @@ namespace Game.Tests
                 game.EnterHub();
                 GameEntry.Data.GetData<CardData>().AddCard(1101, false);
                 UIExt.OpenUIForm<UILiveNpc>(GameEntry.UI, UIGroup.Default, false, Level2());
-                game.StepUntil(() => Shown("UILiveNpc/head(Clone)[3]"), "the cards");
-                Func<string[]> order = () => Enumerable.Range(0, 4).Select(i => Label($"UILiveNpc/head(Clone)[{i}]/txt_lv_number2")
+                game.StepUntil(() => game.Present("UILiveNpc/head(Clone)[3]"), "the cards");
+                Func<string[]> order = () => Enumerable.Range(0, 4).Select(i => game.Label($"UILiveNpc/head(Clone)[{i}]/txt_lv_number2")
                     + "/" + UnityPlayer.Program.Find($"UILiveNpc/head(Clone)[{i}]").GetComponent<UILiveNpc.CardItem>().CardInfo.id).ToArray();
 
                 // By the sum first; 1001 and 1101 (both rare 2, both 160 in all) part by humor (30/60) and by charm (60/40).
@@ -385,9 +310,9 @@ namespace Game.Tests
                 {
                     game.Touch("click", $"UILiveNpc/head(Clone)[{i}]/img_npc");
                 }
-                Func<string[]> slots = () => Enumerable.Range(0, 3).Select(i => Label($"UILiveNpc/headbig(Clone)[{i}]/txt_lv_number")).ToArray();
+                Func<string[]> slots = () => Enumerable.Range(0, 3).Select(i => game.Label($"UILiveNpc/headbig(Clone)[{i}]/txt_lv_number")).ToArray();
                 Assert.Equal(new[] { "60", "10", "1" }, slots());
-                Assert.False(Shown("UILiveNpc/head(Clone)[3]/img_selected"));
+                Assert.False(game.Present("UILiveNpc/head(Clone)[3]/img_selected"));
                 Assert.True(live.interactable);
 
                 // A selected card clicked again frees its slot; a filled slot clicked frees it and its card.
@@ -397,7 +322,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { "60", "1", "1" }, slots());
                 game.Touch("click", "UILiveNpc/headbig(Clone)[0]/img_npc");
                 Assert.Equal(new[] { "", "1", "1" }, slots());
-                Assert.False(Shown("UILiveNpc/head(Clone)[0]/img_selected"));
+                Assert.False(game.Present("UILiveNpc/head(Clone)[0]/img_selected"));
                 game.Touch("click", "UILiveNpc/headbig(Clone)[1]/img_npc");
                 game.Touch("click", "UILiveNpc/headbig(Clone)[2]/img_npc");
                 Assert.False(live.interactable);

@@ -15,16 +15,6 @@ namespace Game.Tests
             game.StepUntil(() => game.Form<UIStart>() != null && game.Form<UIStart>().m_txtServerCode.text != "", "the server list");
         }
 
-        private static bool Toast(string key)
-        {
-            string text = LanguageManager.GetLanguage(key);
-            foreach (Text label in GameEntry.UI.GetUIForm<UITips>().GetComponentsInChildren<Text>())
-            {
-                if (label.text == text) return true;
-            }
-            return false;
-        }
-
         [Fact]
         public void ServerListSelectsTheFirstServerAndAClickSelectsAnother()
         {
@@ -70,12 +60,12 @@ namespace Game.Tests
 
                 game.Touch("type", "UIName/name", "");
                 game.Touch("click", "UIName/but_confirm");
-                game.StepUntil(() => Toast("name_import"), "the empty name toast");
+                game.StepUntil(() => game.Toast(LanguageManager.GetLanguage("name_import")), "the empty name toast");
                 game.Touch("type", "UIName/name", "Ann7");
                 game.Touch("click", "UIName/but_confirm");
-                game.StepUntil(() => Toast("name_improper"), "the improper name toast");
+                game.StepUntil(() => game.Toast(LanguageManager.GetLanguage("name_improper")), "the improper name toast");
                 game.Touch("type", "UIName/name", "Abcdefghijklmnopqrstu");
-                game.StepUntil(() => Toast("name_max_character"), "the long name toast");
+                game.StepUntil(() => game.Toast(LanguageManager.GetLanguage("name_max_character")), "the long name toast");
 
                 game.Touch("type", "UIName/name", "Ann");
                 game.Touch("click", "UIName/but_confirm");

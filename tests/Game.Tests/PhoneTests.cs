@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using DalveTec;
 using DalveTec.CustomData;
@@ -8,7 +6,6 @@ using DalveTec.Data;
 using DalveTec.Story.Newsfeed;
 using DalveTec.UI;
 using GarviRio;
-using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
@@ -21,48 +18,9 @@ namespace Game.Tests
     /// </summary>
     public class PhoneTests
     {
-        /// <summary>Keeps the log of a job (and still writes it out) to look for requests and ERROR lines.</summary>
-        private sealed class Log : IDisposable
-        {
-            private readonly TextWriter m_out = Console.Out;
-            private readonly TextWriter m_error = Console.Error;
-            private readonly StringWriter m_text = new StringWriter();
-
-            public Log()
-            {
-                Console.SetOut(TextWriter.Synchronized(m_text));
-                Console.SetError(TextWriter.Synchronized(m_text));
-            }
-
-            public string Text => m_text.ToString();
-
-            public int Requests(string url)
-            {
-                return Text.Split('\n').Count(line => line.Contains("网络请求开始") && line.TrimEnd().EndsWith("/" + url));
-            }
-
-            public void AssertClean()
-            {
-                Assert.DoesNotContain("ERROR", Text);
-            }
-
-            public void Dispose()
-            {
-                Console.SetOut(m_out);
-                Console.SetError(m_error);
-                m_out.Write(m_text.ToString());
-            }
-        }
-
         private static SocialData Social => GameEntry.Data.GetData<SocialData>();
 
         private static SocialCustomData SocialHistory => GameEntry.CustomData.GetCustomData<SocialCustomData>();
-
-        private static bool Shown(string path)
-        {
-            GameObject target = UnityPlayer.Program.Find(path);
-            return target != null && target.activeInHierarchy;
-        }
 
         /// <summary>The texts shown below a path, in screen order.</summary>
         private static List<string> Texts(string path)
@@ -81,13 +39,13 @@ namespace Game.Tests
         private static void EnterHub(Game game)
         {
             game.EnterHub();
-            game.StepUntil(() => Shown("UIAppTips/message"), "the new message");
+            game.StepUntil(() => game.Shown("UIAppTips/message"), "the new message");
         }
 
         private static void OpenApp(Game game)
         {
             Click(game, "UIMainButton1/btn_iphone/button_0");
-            game.StepUntil(() => Shown("UIApp/news"), "the phone app");
+            game.StepUntil(() => game.Shown("UIApp/news"), "the phone app");
         }
 
         private static DialogInfo Message(int socialId) => Social.GetMessageDialogInfoBySocialId(socialId);
@@ -99,18 +57,17 @@ namespace Game.Tests
         [Fact]
         public void NewsfeedPostGetsCommentsAndAChosenReplyAndIsKeptInTheHistory()
         {
-            using (var log = new Log())
             using (var game = new Game())
             {
                 EnterHub(game);
                 OpenApp(game);
-                Assert.False(Shown("UIApp/news/sv_news/Content/newsfeed1(Clone)"));
+                Assert.False(game.Shown("UIApp/news/sv_news/Content/newsfeed1(Clone)"));
 
                 Click(game, "UIApp/news/btn_add");
                 Assert.Equal(new[] { "Post", "Share your debut stream" }, Texts("UIApp/moment"));
-                int saves = log.Requests("User/syncCustom");
+                int saves = game.Requests("User/syncCustom");
                 Click(game, "UIApp/moment/sv_moment/Content/box(Clone)/btn_purple");
-                game.StepUntil(() => Shown("UIApp/moment"), "the reply choices");
+                game.StepUntil(() => game.Shown("UIApp/moment"), "the reply choices");
                 Assert.Equal(new[] { "Player", "My debut stream was a success! Thank you all!", "Charlie", "Next one when?" },
                     Texts("UIApp/news/sv_news/Content/newsfeed1(Clone)"));
                 Assert.Equal(new[] { "Post", "Thanks everyone!", "Charlie, stop spamming the chat!" }, Texts("UIApp/moment"));
@@ -119,8 +76,8 @@ namespace Game.Tests
                 game.StepUntil(() => Texts("UIApp/news").Contains("Can't wait for the next stream!"), "Noah's comment");
                 game.StepUntil(() => Social.GetAllUsedNewfeedDialogInfos().Single().eventIds.Count == 4, "the last progress");
                 Assert.Equal(new[] { null, "Choice", "Self_sel_2", "Noah_sel_1" }, Social.GetAllUsedNewfeedDialogInfos().Single().eventIds);
-                Assert.Equal(4, log.Requests("Social/pushNewsfeedReply"));
-                Assert.True(log.Requests("User/syncCustom") >= saves + 4);
+                Assert.Equal(4, game.Requests("Social/pushNewsfeedReply"));
+                Assert.True(game.Requests("User/syncCustom") >= saves + 4);
                 NewsfeedHistory history = Social.FindNewsfeedHistorys(202);
                 Assert.Equal(NewsfeedType.ImageTxt, history.NewsfeedType);
                 Assert.Equal(new[] { 2, 0, 3 }, history.HistoryItems.Select(item => item.NpcId));
@@ -128,19 +85,18 @@ namespace Game.Tests
 
                 Click(game, "UIApp/btn_back");
                 OpenApp(game);
-                game.StepUntil(() => Shown("UIApp/news/sv_news/Content/newsfeed1(Clone)"), "the posted topic");
+                game.StepUntil(() => game.Shown("UIApp/news/sv_news/Content/newsfeed1(Clone)"), "the posted topic");
                 Assert.Equal(new[] { "Player", "My debut stream was a success! Thank you all!", "Charlie", "Next one when?",
                     "Charlie, stop spamming the chat!", "Noah", "Can't wait for the next stream!" },
                     Texts("UIApp/news/sv_news/Content/newsfeed1(Clone)"));
-                Assert.Equal(4, log.Requests("Social/pushNewsfeedReply"));
-                log.AssertClean();
+                Assert.Equal(4, game.Requests("Social/pushNewsfeedReply"));
+                game.AssertNoErrors();
             }
         }
 
         [Fact]
         public void MessageChatGoesStepByStepToAChoiceFinishesWithFavourAndIsListedInTheHistory()
         {
-            using (var log = new Log())
             using (var game = new Game())
             {
                 EnterHub(game);
@@ -149,20 +105,20 @@ namespace Game.Tests
                 Assert.Equal(new[] { "Ben", "Hey, ready for tonight?" }, Texts("UIApp/messages/grid_message/messages2(Clone)"));
 
                 Click(game, "UIApp/messages/grid_message/messages2(Clone)/img_white2");
-                game.StepUntil(() => Shown("UIAppMessage/group2/grid_options/box(Clone)[1]"), "the choices");
+                game.StepUntil(() => game.Shown("UIAppMessage/group2/grid_options/box(Clone)[1]"), "the choices");
                 Assert.Equal(new[] { "Ben", "Hey, ready for tonight?" }, Texts("UIAppMessage/message"));
                 Assert.Equal(new[] { "Start" }, Message(101).eventIds);
 
                 Click(game, "UIAppMessage/group2/enter/img_white_down");
-                Assert.True(Shown("UIAppMessage/img_white3"));
+                Assert.True(game.Shown("UIAppMessage/img_white3"));
                 Click(game, "UIAppMessage/group2/grid_options/box(Clone)[1]/img_purple_box");
                 Assert.Equal("Any tips?", Texts("UIAppMessage/group2/enter").Single());
                 Click(game, "UIAppMessage/group2/enter/btn_enter");
                 game.StepUntil(() => Message(101).dialogState == DialogState.finish, "the end of the chat");
 
                 Assert.Equal(new[] { "Start", "Self_sel_2", "Ben_03", "Self_04" }, Message(101).eventIds);
-                Assert.Equal(4, log.Requests("Social/pushMessageReply"));
-                Assert.Equal(1, log.Requests("Social/soicalFinishReward"));
+                Assert.Equal(4, game.Requests("Social/pushMessageReply"));
+                Assert.Equal(1, game.Requests("Social/soicalFinishReward"));
                 Assert.Equal(20, BenFavour());
                 Assert.Equal(new[] { "Ben", "Hey, ready for tonight?", "Any tips?", "You'll be great. I'll be watching.", "Thanks, Ben!" },
                     Texts("UIAppMessage/message"));
@@ -170,30 +126,29 @@ namespace Game.Tests
                 Click(game, "UIAppMessage/btn_add");
                 string list = "UIAppMessage/group4/sv_history/Content/grid_history/";
                 Assert.Equal(new[] { "About tonight's stream", "Ask Ben about his band" }, Texts("UIAppMessage/group4"));
-                Assert.False(Shown(list + "history1(Clone)[0]/img_history_lock"));
-                Assert.True(Shown(list + "history1(Clone)[1]/img_history_lock"));
+                Assert.False(game.Shown(list + "history1(Clone)[0]/img_history_lock"));
+                Assert.True(game.Shown(list + "history1(Clone)[1]/img_history_lock"));
                 Click(game, list + "history1(Clone)[1]/img_history_box");
-                Assert.True(Shown("UIAppMessage/group4"));
+                Assert.True(game.Shown("UIAppMessage/group4"));
                 Click(game, list + "history1(Clone)[0]/img_history_box");
-                Assert.False(Shown("UIAppMessage/group4"));
+                Assert.False(game.Shown("UIAppMessage/group4"));
                 Assert.Equal(new[] { "Ben", "Hey, ready for tonight?", "Any tips?", "You'll be great. I'll be watching.", "Thanks, Ben!" },
                     Texts("UIAppMessage/message"));
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 
         [Fact]
         public void AnsweredCallGoesOnByTapsToItsEndAndIsReported()
         {
-            using (var log = new Log())
             using (var game = new Game())
             {
                 EnterHub(game);
                 game.Wait(4.5f);
-                Assert.True(Shown("UIAppTips/message"));
+                Assert.True(game.Shown("UIAppTips/message"));
                 game.Wait(0.6f);
-                Assert.False(Shown("UIAppTips/message"));
-                game.StepUntil(() => Shown("UIAppTips/phone"), "the incoming call");
+                Assert.False(game.Shown("UIAppTips/message"));
+                game.StepUntil(() => game.Shown("UIAppTips/phone"), "the incoming call");
                 Assert.Equal(new[] { "Ben", "Incoming call..." }, Texts("UIAppTips/phone"));
 
                 Click(game, "UIAppTips/phone/btn_acdept");
@@ -201,7 +156,7 @@ namespace Game.Tests
                 Assert.False(GameEntry.UI.IsUIOpened<UIAppTips>());
                 game.StepUntil(() => Texts("UIAppPhone/npc").Contains("Hello? It's Ben."), "Ben's first line");
                 Assert.Equal("Ben", Texts("UIAppPhone/caller").First());
-                while (!Shown("UIAppPhone/options/grid_options/options1(Clone)[1]"))
+                while (!game.Shown("UIAppPhone/options/grid_options/options1(Clone)[1]"))
                 {
                     Click(game, "UIAppPhone/img_scenes");
                     game.Wait(0.5f);
@@ -210,7 +165,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { "Thank you, Ben.", "Good night!" }, Texts("UIAppPhone/options"));
 
                 Assert.Equal("ok", game.Touch("down", "UIAppPhone/options/grid_options/options1(Clone)[0]/img_purple_box"));
-                game.StepUntil(() => Shown("UIAppPhone/my"), "the player's answer");
+                game.StepUntil(() => game.Shown("UIAppPhone/my"), "the player's answer");
                 while (game.Form<UIAppPhone>() != null)
                 {
                     Click(game, "UIAppPhone/img_scenes");
@@ -220,22 +175,21 @@ namespace Game.Tests
 
                 Assert.Equal(new[] { "Ben_01", "Ben_02", "Ben_03", "Self_04", "Ben_05" }, Call().eventIds);
                 Assert.Equal(DialogState.finish, Call().dialogState);
-                Assert.Equal(1, log.Requests("Social/pushPhoneDialog"));
-                Assert.Equal(1, log.Requests("Social/soicalFinishReward"));
+                Assert.Equal(1, game.Requests("Social/pushPhoneDialog"));
+                Assert.Equal(1, game.Requests("Social/soicalFinishReward"));
                 Assert.Equal(20, BenFavour());
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 
         [Fact]
         public void NewMessageAndCallPopUpOneAtATimeAndNotDuringAChat()
         {
-            using (var log = new Log())
             using (var game = new Game())
             {
                 EnterHub(game);
                 Assert.Equal(new[] { "Ben", "Hey, ready for tonight?" }, Texts("UIAppTips/message"));
-                Assert.False(Shown("UIAppTips/phone"));
+                Assert.False(game.Shown("UIAppTips/phone"));
 
                 Click(game, "UIAppTips/message/img_white_box");
                 game.StepUntil(() => game.Form<UIAppMessage>() != null, "the chat");
@@ -243,35 +197,34 @@ namespace Game.Tests
                 Assert.False(GameEntry.UI.IsUIOpened<UIAppTips>());
 
                 Click(game, "UIAppMessage/btn_back");
-                game.StepUntil(() => Shown("UIAppTips/phone"), "the incoming call");
+                game.StepUntil(() => game.Shown("UIAppTips/phone"), "the incoming call");
                 Click(game, "UIAppTips/phone/btn_decline");
                 Assert.False(GameEntry.UI.IsUIOpened<UIAppTips>());
                 Assert.Null(game.Form<UIAppPhone>());
                 Assert.Empty(Call().eventIds);
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 
         [Fact]
         public void CallsTabShowsItsLockWhileMessagesIsOpen()
         {
-            using (var log = new Log())
             using (var game = new Game())
             {
                 EnterHub(game);
                 OpenApp(game);
                 UIApp app = game.Form<UIApp>();
-                Assert.True(Shown("UIApp/group2/tog_phone/img_lock"));
+                Assert.True(game.Shown("UIApp/group2/tog_phone/img_lock"));
                 Assert.True(UnityPlayer.Program.Find("UIApp/group2/tog_phone/img_lock").GetComponent<Image>().enabled);
                 Assert.False(UnityPlayer.Program.Find("UIApp/group2/tog_message/img_lock").GetComponent<Image>().enabled);
 
                 Click(game, "UIApp/group2/tog_phone");
-                Assert.True(Shown("UIApp/news"));
+                Assert.True(game.Shown("UIApp/news"));
                 Assert.False(app.m_togglePhone.isOn);
                 Click(game, "UIApp/group2/tog_message");
                 Assert.True(app.m_toggleMessage.isOn);
-                Assert.False(Shown("UIApp/news"));
-                log.AssertClean();
+                Assert.False(game.Shown("UIApp/news"));
+                game.AssertNoErrors();
             }
         }
 

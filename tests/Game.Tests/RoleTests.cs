@@ -20,51 +20,11 @@ namespace Game.Tests
     /// </summary>
     public class RoleTests
     {
-        /// <summary>Collects the ERROR lines of the log while a job runs.</summary>
-        private sealed class ErrorLog : IDisposable
-        {
-            private readonly TextWriter m_old = Console.Error;
-            private readonly StringWriter m_text = new StringWriter();
-
-            public ErrorLog()
-            {
-                Console.SetError(TextWriter.Synchronized(m_text));
-            }
-
-            public void AssertClean()
-            {
-                Assert.DoesNotContain("ERROR", m_text.ToString());
-            }
-
-            public void Dispose()
-            {
-                Console.SetError(m_old);
-                m_old.Write(m_text.ToString());
-            }
-        }
-
         private static RoleInfo Ben => GameEntry.Data.GetData<RoleData>().FindRoleInfoByRoleId(1);
-
-        private static bool Shown(string path)
-        {
-            GameObject found = UnityPlayer.Program.Find(path);
-            return found != null && found.activeInHierarchy;
-        }
 
         private static bool Lit(string path)
         {
             return UnityPlayer.Program.Find(path).GetComponent<Image>().enabled;
-        }
-
-        private static string Label(string path)
-        {
-            return UnityPlayer.Program.Find(path).GetComponent<Text>().text;
-        }
-
-        private static bool Toast(string key)
-        {
-            string text = DalveTec.Language.LanguageManager.GetLanguage(key);
-            return GameEntry.UI.GetUIForm<UITips>().GetComponentsInChildren<Text>().Any(label => label.text == text);
         }
 
         // The red point of a button of Ben's ball on the level map (shown or not, the ball open or closed).
@@ -105,25 +65,7 @@ namespace Game.Tests
             var finished = new List<int>();
             System.EventHandler<GameFramework.Event.GameEventArgs> onFinished = (s, e) => finished.Add(((DalveTec.Events.OnStoryFinishedEventArgs)e).StoryData.id);
             GameEntry.Event.Subscribe(DalveTec.Events.OnStoryFinishedEventArgs.EventID, onFinished);
-            game.StepUntil(() => GameEntry.UI.IsUIOpened<UIPlot>(), "story " + storyId);
-            game.StepUntil(() =>
-            {
-                if (!GameEntry.UI.IsUIOpened<UIPlot>())
-                {
-                    return true;
-                }
-                if (Shown("UIPlot/img_purple_box"))
-                {
-                    game.Touch("down", "UIPlot/img_purple_box");
-                    game.Wait(0.5f);
-                }
-                else
-                {
-                    game.Touch("click", "UIPlot/img_scenes");
-                    game.Wait(0.2f);
-                }
-                return false;
-            }, "the end of story " + storyId, 30);
+            game.PlayStory(what: "story " + storyId);
             GameEntry.Event.Unsubscribe(DalveTec.Events.OnStoryFinishedEventArgs.EventID, onFinished);
             Assert.Equal(new[] { storyId }, finished);
         }
@@ -132,10 +74,10 @@ namespace Game.Tests
         private static void OpenBenBall(Game game, string button)
         {
             Assert.Equal("ok", game.Touch("click", "UIMainButton1/btn_city"));
-            game.StepUntil(() => Shown("UILevel1/Ben/img_head") && GameEntry.UI.UIEventEnabled, "Ben on the level map");
+            game.StepUntil(() => game.Shown("UILevel1/Ben/img_head") && GameEntry.UI.UIEventEnabled, "Ben on the level map");
             game.Wait(1f);
             Assert.Equal("ok", game.Touch("click", "UILevel1/Ben/img_head"));
-            game.StepUntil(() => Shown("UILevel1/Ben/" + button), "Ben's ball");
+            game.StepUntil(() => game.Shown("UILevel1/Ben/" + button), "Ben's ball");
             game.Wait(0.5f);
             Assert.Equal("ok", game.Touch("click", "UILevel1/Ben/" + button));
         }
@@ -143,40 +85,38 @@ namespace Game.Tests
         [Fact]
         public void BiosShowBensFilesAndAStickerOpensWithItsStarsOrSaysNoStar()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             {
                 game.EnterHub();
                 OpenBenBall(game, "roleInfo");
-                game.StepUntil(() => Shown("UIRoleInfo1/img_sticker"), "the bios with the stickers of Ben's first file");
+                game.StepUntil(() => game.Shown("UIRoleInfo1/img_sticker"), "the bios with the stickers of Ben's first file");
                 game.Wait(1f);
-                Assert.Equal("Ben", Label("UIRoleInfo1/txt_npcname"));
-                Assert.Equal("1", Label("UIRoleInfo1/txt_level_heard"));
-                Assert.Equal("1", Label("UIRoleInfo1/group5/txt_star_number"));
+                Assert.Equal("Ben", game.Label("UIRoleInfo1/txt_npcname"));
+                Assert.Equal("1", game.Label("UIRoleInfo1/txt_level_heard"));
+                Assert.Equal("1", game.Label("UIRoleInfo1/group5/txt_star_number"));
 
                 Assert.True(RedPoint(game, "roleInfo"));
 
                 // the fifth sticker needs three stars
                 Assert.Equal("ok", game.Touch("click", "UIRoleInfo1/img_sticker[4]"));
-                game.StepUntil(() => Toast("no_star"), "the toast no_star");
+                game.StepUntil(() => game.Toast(DalveTec.Language.LanguageManager.GetLanguage("no_star")), "the toast no_star");
                 Assert.Empty(Ben.fileData);
 
                 // the first needs one: Role/openFile, then its keyword and its savory points fly to the stats
                 Assert.Equal("ok", game.Touch("click", "UIRoleInfo1/img_sticker[0]"));
                 game.StepUntil(() => Ben.fileStar == 0, "Role/openFile");
                 Assert.Equal(new List<int> { 1 }, Ben.fileData.Single(f => f.id == 401).openedPlaceArr);
-                game.StepUntil(() => Shown("UIRoleInfo1/txt_word") && Label("UIRoleInfo1/savory/txt_savory") == "5", "the keyword and savory 5");
-                Assert.Equal("Record shop", Label("UIRoleInfo1/txt_word"));
-                Assert.Equal("0", Label("UIRoleInfo1/group5/txt_star_number"));
+                game.StepUntil(() => game.Shown("UIRoleInfo1/txt_word") && game.Label("UIRoleInfo1/savory/txt_savory") == "5", "the keyword and savory 5");
+                Assert.Equal("Record shop", game.Label("UIRoleInfo1/txt_word"));
+                Assert.Equal("0", game.Label("UIRoleInfo1/group5/txt_star_number"));
                 Assert.False(RedPoint(game, "roleInfo"));
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 
         [Fact]
         public void DatesPlayThePreCardStoryThenTheHeartOpensTheStagesBoughtInOrder()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             {
                 var sent = new List<string>();
@@ -188,16 +128,16 @@ namespace Game.Tests
                     (s, e) => sent.Add("finishDateStage " + ((DalveTec.CommonEventArgs<DalveTec.Social.FinishDateStageResponse>)e).data.request.stageId));
                 game.EnterHub();
                 OpenBenBall(game, "date");
-                game.StepUntil(() => Shown("UIDateCard/date_item(Clone)[1]/txt_unlock"), "Ben's two dates, the second locked");
-                Assert.Equal("Ben's Secret Song", Label("UIDateCard/txt_date"));
+                game.StepUntil(() => game.Shown("UIDateCard/date_item(Clone)[1]/txt_unlock"), "Ben's two dates, the second locked");
+                Assert.Equal("Ben's Secret Song", game.Label("UIDateCard/txt_date"));
                 Assert.False(UnityPlayer.Program.Find("UIDateCard/heart").GetComponent<Image>().raycastTarget);
 
                 // card 1002 is not owned: the tips box, whose button opens the item tips
                 Assert.Equal("ok", game.Touch("click", "UIDateCard/img_card2"));
-                Assert.True(Shown("UIDateCard/group7"));
+                Assert.True(game.Shown("UIDateCard/group7"));
                 Assert.Equal("ok", game.Touch("click", "UIDateCard/txt_go"));
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UIGoodsTips>(), "the item tips");
-                Assert.False(Shown("UIDateCard/group7"));
+                Assert.False(game.Shown("UIDateCard/group7"));
                 Assert.Equal("ok", game.Touch("click", "UIGoodsTips/img_black"));
                 game.StepUntil(() => !GameEntry.UI.IsUIOpened<UIGoodsTips>(), "the item tips to close");
 
@@ -206,13 +146,13 @@ namespace Game.Tests
                 PlayStory(game, 3001);
                 game.StepUntil(() => UnityPlayer.Program.Find("UIDateCard/heart").GetComponent<Image>().raycastTarget, "the heart to open");
                 Assert.Equal(GameBoolenState.active, GameEntry.Data.GetData<CardData>().FindCardInfoById(1001).preEventUnlock);
-                Assert.True(Shown("UIDateCard/txt_start"));
+                Assert.True(game.Shown("UIDateCard/txt_start"));
 
                 // the heart: UIDateStory, stage 1 bought by itself and played
                 Assert.Equal("ok", game.Touch("click", "UIDateCard/heart"));
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UIDateStory>(), "UIDateStory");
                 PlayStory(game, 3101);
-                game.StepUntil(() => Shown("UIDateStory/red"), "stage 2 to buy with a date ticket");
+                game.StepUntil(() => game.Shown("UIDateStory/red"), "stage 2 to buy with a date ticket");
                 Assert.Equal(1, GameEntry.Data.GetData<ItemData>().FindItemInfoById(10009).count);
                 Assert.Equal(60, Ben.favorData.exp);
 
@@ -228,21 +168,20 @@ namespace Game.Tests
 
                 Assert.Equal("ok", game.Touch("click", "UIDateStory/back"));
                 game.StepUntil(() => !GameEntry.UI.IsUIOpened<UIDateStory>(), "UIDateStory to close");
-                game.StepUntil(() => Shown("UIDateCard/txt_complete") && Shown("UIDateCard/date_item(Clone)[1]/heart"), "the first date done, the second open");
-                log.AssertClean();
+                game.StepUntil(() => game.Shown("UIDateCard/txt_complete") && game.Shown("UIDateCard/date_item(Clone)[1]/heart"), "the first date done, the second open");
+                game.AssertNoErrors();
             }
         }
 
         [Fact]
         public void TheNextDatePagesInAndItsHeartWantsMoreFavourThanBenHas()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             {
                 ServerState(game, "[{\"id\":1,\"state\":1,\"stageList\":[{\"id\":1,\"state\":1},{\"id\":2,\"state\":1}]}]", true);
                 game.EnterHub();
                 OpenBenBall(game, "date");
-                game.StepUntil(() => Shown("UIDateCard/date_item(Clone)[1]/heart"), "the second date open");
+                game.StepUntil(() => game.Shown("UIDateCard/date_item(Clone)[1]/heart"), "the second date open");
                 Assert.True(Lit("UIDateCard/reddot/img_dot_red"));
                 Assert.False(Lit("UIDateCard/reddot(Clone)/img_dot_red"));
 
@@ -257,17 +196,16 @@ namespace Game.Tests
                 PlayStory(game, 3003);
                 game.StepUntil(() => UnityPlayer.Program.Find("UIDateCard/date_item(Clone)[1]/heart").GetComponent<Image>().raycastTarget, "the heart to open");
                 Assert.Equal("ok", game.Touch("click", "UIDateCard/date_item(Clone)[1]/heart"));
-                game.StepUntil(() => Toast("Lack_intimacy"), "the toast Lack_intimacy");
+                game.StepUntil(() => game.Toast(DalveTec.Language.LanguageManager.GetLanguage("Lack_intimacy")), "the toast Lack_intimacy");
                 game.Wait(0.5f);
                 Assert.False(GameEntry.UI.IsUIOpened<UIDateStory>());
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 
         [Fact]
         public void ALaterStageWaitsForTheOneBeforeAndForItsTicket()
         {
-            using (var log = new ErrorLog())
             using (var game = new Game())
             {
                 // stage 1 bought, not played; its story will give no ticket
@@ -278,28 +216,28 @@ namespace Game.Tests
                     (s, e) => bought.Add(((DalveTec.CommonEventArgs<DalveTec.Social.PurchaseDateStageResponse>)e).data.request.stageId));
                 game.EnterHub();
                 OpenBenBall(game, "date");
-                game.StepUntil(() => Shown("UIDateCard/heart"), "the date card");
+                game.StepUntil(() => game.Shown("UIDateCard/heart"), "the date card");
                 Assert.Equal("ok", game.Touch("click", "UIDateCard/heart"));
-                game.StepUntil(() => Shown("UIDateStory/blue_open"), "UIDateStory");
+                game.StepUntil(() => game.Shown("UIDateStory/blue_open"), "UIDateStory");
                 game.Wait(0.5f);
 
                 // stage 2 stays locked while stage 1 is not done
-                Assert.True(Shown("UIDateStory/card2(Clone)[1]/gray"));
-                Assert.False(Shown("UIDateStory/red"));
+                Assert.True(game.Shown("UIDateStory/card2(Clone)[1]/gray"));
+                Assert.False(game.Shown("UIDateStory/red"));
                 Assert.Equal("ok", game.Touch("click", "UIDateStory/blue_open"));
                 PlayStory(game, 3101);
-                game.StepUntil(() => Shown("UIDateStory/red"), "stage 2 to buy");
-                Assert.False(Shown("UIDateStory/card2(Clone)[1]/gray"));
+                game.StepUntil(() => game.Shown("UIDateStory/red"), "stage 2 to buy");
+                Assert.False(game.Shown("UIDateStory/card2(Clone)[1]/gray"));
 
                 // without a ticket: the dialog (with the text the code picks), and nothing bought
                 Assert.Equal("ok", game.Touch("click", "UIDateStory/red"));
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UIDialogOkCancle>(), "the dialog");
-                Assert.Equal(DalveTec.Language.LanguageManager.GetLanguage("Lack_intimacy"), Label("UIDialogOkCancle/txt_after"));
+                Assert.Equal(DalveTec.Language.LanguageManager.GetLanguage("Lack_intimacy"), game.Label("UIDialogOkCancle/txt_after"));
                 Assert.Equal("ok", game.Touch("click", "UIDialogOkCancle/btn_agree"));
                 game.Wait(1f);
                 Assert.Empty(bought);
                 Assert.False(GameEntry.UI.IsUIOpened<UIPlot>());
-                log.AssertClean();
+                game.AssertNoErrors();
             }
         }
 

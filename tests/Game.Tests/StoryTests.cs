@@ -60,12 +60,8 @@ namespace Game.Tests
         private static List<string> PlayStory(Game game, int option)
         {
             var seen = new List<string>();
-            game.StepUntil(() =>
+            game.PlayStory(option, () =>
             {
-                if (!GameEntry.UI.IsUIOpened<UIPlot>())
-                {
-                    return true;
-                }
                 string line = ShownLine();
                 if (line != null && seen.Count > 0 && line.StartsWith(seen[seen.Count - 1]))
                 {
@@ -75,29 +71,8 @@ namespace Game.Tests
                 {
                     seen.Add(line);
                 }
-                if (UnityPlayer.Program.Find($"UIPlot/img_purple_box[{option}]") != null)
-                {
-                    game.Touch("down", $"UIPlot/img_purple_box[{option}]");
-                    game.Wait(0.5f);
-                }
-                else
-                {
-                    game.Touch("click", "UIPlot/img_scenes");
-                    game.Wait(0.2f);
-                }
-                return false;
-            }, "the end of the story", 30);
+            });
             return seen;
-        }
-
-        private static bool Toast(string text)
-        {
-            return GameEntry.UI.GetUIForm<UITips>().GetComponentsInChildren<Text>().Any(label => label.text == text);
-        }
-
-        private static void Answer(string url, string data)
-        {
-            new HttpChannelHelper().HandleResponse(null, url, "{\"errno\":0,\"errmsg\":\"\",\"data\":" + data + "}");
         }
 
         private static void OpenMap(Game game)
@@ -202,7 +177,7 @@ namespace Game.Tests
                     OpenStory(game, 1001);
                     Assert.Equal("ok", game.Touch("click", "UIPlot/btn_end"));
                     game.StepUntil(() => GameEntry.UI.IsUIOpened<UIDialogOkCancle>(), "the confirm dialog");
-                    Assert.Equal(LanguageManager.GetLanguage("200004"), UnityPlayer.Program.Find("UIDialogOkCancle/txt_after").GetComponent<Text>().text);
+                    Assert.Equal(LanguageManager.GetLanguage("200004"), game.Label("UIDialogOkCancle/txt_after"));
                     game.Touch("click", "UIDialogOkCancle/btn_cancle");
                     game.Wait(0.1f);
                     Assert.True(GameEntry.UI.IsUIOpened<UIPlot>());
@@ -233,10 +208,10 @@ namespace Game.Tests
                 game.EnterHub();
                 OpenMap(game);
 
-                Assert.Equal("Chapter 1: Going Live 1-1", UnityPlayer.Program.Find("UILevel1/txt_show").GetComponent<Text>().text);
-                Assert.Equal("1/3", UnityPlayer.Program.Find("UILevel1/txt_show_number").GetComponent<Text>().text);
+                Assert.Equal("Chapter 1: Going Live 1-1", game.Label("UILevel1/txt_show"));
+                Assert.Equal("1/3", game.Label("UILevel1/txt_show_number"));
                 Assert.NotNull(UnityPlayer.Program.Find("UILevel1/landmark0/img_bubble"));
-                Assert.Equal("-2", UnityPlayer.Program.Find("UILevel1/landmark0/txt_hp_samll").GetComponent<Text>().text);
+                Assert.Equal("-2", game.Label("UILevel1/landmark0/txt_hp_samll"));
                 Assert.NotNull(UnityPlayer.Program.Find("UILevel1/landmark1/Ben/img_head"));
                 JToken point = JObject.Parse(File.ReadAllText(Path.Combine(UnityPlayer.Launcher.FindDataRoot(), "Assets", Config.ChapterConfig.FindConfigByid(1).position)))["points"][Config.SceneConfig.FindConfigByid(2).location];
                 Assert.Equal(new Vector3((float)point["x"], (float)point["y"] - 80, 0), UnityPlayer.Program.Find("UILevel1/landmark1").transform.localPosition);
@@ -264,7 +239,7 @@ namespace Game.Tests
                 Assert.Equal(3, levels.FindLevel(1).historyStar);
                 Assert.Equal(1, Assert.Single(results).id);
                 Assert.Equal(3, results[0].finalStar);
-                game.StepUntil(() => UnityPlayer.Program.Find("UILevel1/txt_show").GetComponent<Text>().text == "Chapter 1: Going Live 1-2", "the map of level 2");
+                game.StepUntil(() => game.Label("UILevel1/txt_show") == "Chapter 1: Going Live 1-2", "the map of level 2");
                 Assert.NotNull(UnityPlayer.Program.Find("UILevel1/landmark1/img_bubble"));
             }
         }
@@ -277,23 +252,23 @@ namespace Game.Tests
                 game.EnterHub();
                 OpenMap(game);
                 long now = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-                Answer("User/sync_simple", "{\"UserData\":{\"id\":10001,\"level\":1,\"name\":\"Player\",\"currExp\":0,\"serverTimeStamp\":" + now
+                game.Answer("User/sync_simple", "{\"UserData\":{\"id\":10001,\"level\":1,\"name\":\"Player\",\"currExp\":0,\"serverTimeStamp\":" + now
                     + ",\"viRecoverFinishStamp\":" + (now + 86400000L * 100) + ",\"signInInfo\":{\"id\":1,\"status\":0,\"time\":0}}}");
                 game.Wait(0.1f);
                 Assert.Equal(0, GameEntry.Data.GetData<UserData>().CurrentVit);
 
                 game.Touch("click", "UILevel1/img_bubble");
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UIDialogOkCancle>(), "the vit dialog");
-                Assert.Equal(LanguageManager.GetLanguage("200003"), UnityPlayer.Program.Find("UIDialogOkCancle/txt_after").GetComponent<Text>().text);
+                Assert.Equal(LanguageManager.GetLanguage("200003"), game.Label("UIDialogOkCancle/txt_after"));
                 game.Touch("click", "UIDialogOkCancle/btn_agree");
                 game.Wait(0.1f);
                 Assert.False(GameEntry.UI.IsUIOpened<UIPlot>());
 
-                Answer("Level/sync", "{\"list\":[{\"id\":1,\"historyStar\":3},{\"id\":2,\"historyStar\":3},{\"id\":3,\"historyStar\":0}]}");
-                game.StepUntil(() => UnityPlayer.Program.Find("UILevel1/txt_show").GetComponent<Text>().text == "Chapter 1: Going Live 1-3", "the map of level 3");
+                game.Answer("Level/sync", "{\"list\":[{\"id\":1,\"historyStar\":3},{\"id\":2,\"historyStar\":3},{\"id\":3,\"historyStar\":0}]}");
+                game.StepUntil(() => game.Label("UILevel1/txt_show") == "Chapter 1: Going Live 1-3", "the map of level 3");
                 game.Touch("click", "UILevel1/img_bubble");
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UIUnlockTips>(), "UIUnlockTips");
-                game.StepUntil(() => Toast(LanguageManager.GetLanguage("UILevel_unlock", true, 100)), "the subscribers toast");
+                game.StepUntil(() => game.Toast(LanguageManager.GetLanguage("UILevel_unlock", true, 100)), "the subscribers toast");
                 Assert.False(GameEntry.UI.IsUIOpened<UIPlot>());
                 Assert.Equal("ok", game.Touch("click", "UIUnlockTips/btn_redo"));
                 game.StepUntil(() => GameEntry.UI.IsUIOpened<UIChapter1>() && !GameEntry.UI.IsUIOpened<UIUnlockTips>(), "the replay list from the tips");
@@ -306,7 +281,7 @@ namespace Game.Tests
             using (var game = new Game())
             {
                 game.EnterHub();
-                Answer("Level/sync", "{\"list\":[{\"id\":1,\"historyStar\":3},{\"id\":2,\"historyStar\":2},{\"id\":3,\"historyStar\":0}]}");
+                game.Answer("Level/sync", "{\"list\":[{\"id\":1,\"historyStar\":3},{\"id\":2,\"historyStar\":2},{\"id\":3,\"historyStar\":0}]}");
                 game.Wait(0.1f);
                 List<DalveTec.Level.ResultRequest> results = Results();
 
@@ -335,18 +310,18 @@ namespace Game.Tests
             {
                 game.EnterHub();
                 LevelData levels = GameEntry.Data.GetData<LevelData>();
-                Answer("Level/sync", "{\"list\":[{\"id\":1,\"historyStar\":3},{\"id\":2,\"historyStar\":2,\"historyStore\":500},{\"id\":3,\"historyStar\":0}]}");
+                game.Answer("Level/sync", "{\"list\":[{\"id\":1,\"historyStar\":3},{\"id\":2,\"historyStar\":2,\"historyStore\":500},{\"id\":3,\"historyStar\":0}]}");
                 Assert.Equal(3, levels.NewLevelConfig.id);
                 Assert.Equal(1, levels.NewChapterConfig.id);
                 Assert.Equal(5, levels.GetChapterTotalStarCount(1));
                 Assert.False(levels.GetChapterFinishById(1));
                 Assert.True(levels.IsExistNoMeetThreeStar());
 
-                Answer("Level/result", "{\"request\":{\"id\":2,\"finalStar\":1,\"finalViewer\":650},\"finalReward\":[]}");
+                game.Answer("Level/result", "{\"request\":{\"id\":2,\"finalStar\":1,\"finalViewer\":650},\"finalReward\":[]}");
                 Assert.Equal(2, levels.FindLevel(2).historyStar);
                 Assert.Equal(650, levels.FindLevel(2).historyStore);
-                Answer("Level/result", "{\"request\":{\"id\":3,\"finalStar\":3,\"finalViewer\":0},\"finalReward\":[]}");
-                Answer("Level/sync", "{\"list\":[{\"id\":3,\"historyStar\":3}]}");
+                game.Answer("Level/result", "{\"request\":{\"id\":3,\"finalStar\":3,\"finalViewer\":0},\"finalReward\":[]}");
+                game.Answer("Level/sync", "{\"list\":[{\"id\":3,\"historyStar\":3}]}");
                 Assert.True(levels.GetChapterFinishById(1));
                 Assert.Equal(8, levels.GetChapterTotalStarCount(1));
                 Assert.Equal(8, levels.FindChapterInfoById(1).CurrentStar);
