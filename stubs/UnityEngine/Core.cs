@@ -84,7 +84,6 @@ namespace UnityEngine
         internal bool m_activeSelf = true;
         internal bool m_live;
         internal bool m_destroying;
-        private int m_layer;
 
         public GameObject() : this("New Game Object")
         {
@@ -121,11 +120,7 @@ namespace UnityEngine
 
         public Transform transform => m_transform;
 
-        public int layer
-        {
-            get => m_layer;
-            set => m_layer = value;
-        }
+        public int layer { get; set; }
 
         public bool activeSelf => m_activeSelf;
 

@@ -9,23 +9,13 @@ namespace UnityEngine.UI
     {
         private static Material s_defaultMaterial;
 
-        private Color m_color = new Color(1f, 1f, 1f, 1f);
-        private bool m_raycastTarget = true;
         private Material m_material;
 
         public RectTransform rectTransform => transform as RectTransform;
 
-        public virtual Color color
-        {
-            get => m_color;
-            set => m_color = value;
-        }
+        public virtual Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
 
-        public virtual bool raycastTarget
-        {
-            get => m_raycastTarget;
-            set => m_raycastTarget = value;
-        }
+        public virtual bool raycastTarget { get; set; } = true;
 
         // Never null: a shared default material when none is assigned, as in Unity.
         public virtual Material material
@@ -64,10 +54,7 @@ namespace UnityEngine.UI
 
         private Sprite m_sprite;
         private Sprite m_overrideSprite;
-        private Type m_type;
-        private FillMethod m_fillMethod = FillMethod.Radial360;
         private float m_fillAmount = 1f;
-        private int m_fillOrigin;
 
         public Sprite sprite
         {
@@ -81,17 +68,9 @@ namespace UnityEngine.UI
             set => m_overrideSprite = value;
         }
 
-        public Type type
-        {
-            get => m_type;
-            set => m_type = value;
-        }
+        public Type type { get; set; }
 
-        public FillMethod fillMethod
-        {
-            get => m_fillMethod;
-            set => m_fillMethod = value;
-        }
+        public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
 
         public float fillAmount
         {
@@ -99,11 +78,7 @@ namespace UnityEngine.UI
             set => m_fillAmount = Mathf.Clamp01(value);
         }
 
-        public int fillOrigin
-        {
-            get => m_fillOrigin;
-            set => m_fillOrigin = value;
-        }
+        public int fillOrigin { get; set; }
 
         // Sprites carry no pixel size here, so the size is left as it is.
         public override void SetNativeSize()
@@ -114,9 +89,6 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         private string m_text = string.Empty;
-        private TextAnchor m_alignment = TextAnchor.UpperLeft;
-        private HorizontalWrapMode m_horizontalOverflow = HorizontalWrapMode.Wrap;
-        private bool m_alignByGeometry;
 
         public virtual string text
         {
@@ -124,34 +96,16 @@ namespace UnityEngine.UI
             set => m_text = value ?? string.Empty;
         }
 
-        public TextAnchor alignment
-        {
-            get => m_alignment;
-            set => m_alignment = value;
-        }
+        public TextAnchor alignment { get; set; } = TextAnchor.UpperLeft;
 
-        public HorizontalWrapMode horizontalOverflow
-        {
-            get => m_horizontalOverflow;
-            set => m_horizontalOverflow = value;
-        }
+        public HorizontalWrapMode horizontalOverflow { get; set; } = HorizontalWrapMode.Wrap;
 
-        public bool alignByGeometry
-        {
-            get => m_alignByGeometry;
-            set => m_alignByGeometry = value;
-        }
+        public bool alignByGeometry { get; set; }
     }
 
     public class RawImage : MaskableGraphic
     {
-        private Texture m_texture;
-
-        public Texture texture
-        {
-            get => m_texture;
-            set => m_texture = value;
-        }
+        public Texture texture { get; set; }
     }
 
     public class Selectable : UIBehaviour
@@ -294,14 +248,9 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : UIBehaviour
     {
-        private bool m_allowSwitchOff;
         private System.Collections.Generic.List<Toggle> m_toggles = new System.Collections.Generic.List<Toggle>();
 
-        public bool allowSwitchOff
-        {
-            get => m_allowSwitchOff;
-            set => m_allowSwitchOff = value;
-        }
+        public bool allowSwitchOff { get; set; }
 
         internal void Register(Toggle toggle)
         {
@@ -360,7 +309,6 @@ namespace UnityEngine.UI
         private string m_text = string.Empty;
         private OnChangeEvent m_onValueChanged = new OnChangeEvent();
         private Graphic m_placeholder;
-        private ContentType m_contentType;
         private int m_characterLimit;
 
         // Setting a different text fires onValueChanged (cut to characterLimit when one is set).
@@ -409,11 +357,7 @@ namespace UnityEngine.UI
             set => m_placeholder = value;
         }
 
-        public ContentType contentType
-        {
-            get => m_contentType;
-            set => m_contentType = value;
-        }
+        public ContentType contentType { get; set; }
 
         public int characterLimit
         {
@@ -477,13 +421,7 @@ namespace UnityEngine.UI
 
     public class Mask : UIBehaviour
     {
-        private bool m_showMaskGraphic = true;
-
-        public bool showMaskGraphic
-        {
-            get => m_showMaskGraphic;
-            set => m_showMaskGraphic = value;
-        }
+        public bool showMaskGraphic { get; set; } = true;
     }
 
     public class ContentSizeFitter : UIBehaviour
@@ -495,38 +433,16 @@ namespace UnityEngine.UI
             PreferredSize = 2,
         }
 
-        private FitMode m_horizontalFit;
-        private FitMode m_verticalFit;
+        public FitMode horizontalFit { get; set; }
 
-        public FitMode horizontalFit
-        {
-            get => m_horizontalFit;
-            set => m_horizontalFit = value;
-        }
-
-        public FitMode verticalFit
-        {
-            get => m_verticalFit;
-            set => m_verticalFit = value;
-        }
+        public FitMode verticalFit { get; set; }
     }
 
     public abstract class LayoutGroup : UIBehaviour
     {
-        private RectOffset m_padding = new RectOffset();
-        private TextAnchor m_childAlignment = TextAnchor.UpperLeft;
+        public RectOffset padding { get; set; } = new RectOffset();
 
-        public RectOffset padding
-        {
-            get => m_padding;
-            set => m_padding = value;
-        }
-
-        public TextAnchor childAlignment
-        {
-            get => m_childAlignment;
-            set => m_childAlignment = value;
-        }
+        public TextAnchor childAlignment { get; set; } = TextAnchor.UpperLeft;
     }
 
     public class GridLayoutGroup : LayoutGroup
@@ -552,48 +468,17 @@ namespace UnityEngine.UI
             FixedRowCount = 2,
         }
 
-        private Corner m_startCorner;
-        private Axis m_startAxis;
-        private Vector2 m_cellSize = new Vector2(100f, 100f);
-        private Vector2 m_spacing;
-        private Constraint m_constraint;
-        private int m_constraintCount = 2;
+        public Corner startCorner { get; set; }
 
-        public Corner startCorner
-        {
-            get => m_startCorner;
-            set => m_startCorner = value;
-        }
+        public Axis startAxis { get; set; }
 
-        public Axis startAxis
-        {
-            get => m_startAxis;
-            set => m_startAxis = value;
-        }
+        public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
 
-        public Vector2 cellSize
-        {
-            get => m_cellSize;
-            set => m_cellSize = value;
-        }
+        public Vector2 spacing { get; set; }
 
-        public Vector2 spacing
-        {
-            get => m_spacing;
-            set => m_spacing = value;
-        }
+        public Constraint constraint { get; set; }
 
-        public Constraint constraint
-        {
-            get => m_constraint;
-            set => m_constraint = value;
-        }
-
-        public int constraintCount
-        {
-            get => m_constraintCount;
-            set => m_constraintCount = value;
-        }
+        public int constraintCount { get; set; } = 2;
     }
 
     public class LayoutElement : UIBehaviour
