@@ -1,15 +1,17 @@
 // Stand-in for the game's web service (action clientWebData) and game server (one URL per request
-// class): an HttpListener on 127.0.0.1 that answers from answers/<URL>.json, where "$now" is the time
+// class): an HttpListener on 127.0.0.1 that answers from answers/<URL>.json, where "$now" is the time ("$now-N" N ms before)
 // and "$request.<field>" a field of the request; a file {"$answerBy":"<field>","<value>":{...},...} answers
 // the record named by that request field's value (a record may answer by another field the same way); a field named
 // "<URL>.<field>" (here and in "$request.") is one of the last request sent to that URL since the last login; a test may set
-// Answers[<URL>] in place of a file. It keeps no game rules.
+// Answers[<URL>] in place of a file. It remembers the gameName each guid created its account with, as the name
+// User/sync answers for that guid's login; it keeps no game rules.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 
@@ -19,7 +21,8 @@ namespace GameServer
     {
         private readonly HttpListener m_listener = new HttpListener();
         private readonly string m_answers;
-        private readonly HashSet<string> m_createdGuids = new HashSet<string>();
+        private readonly Dictionary<string, string> m_createdGuids = new Dictionary<string, string>();
+        private string m_loginGuid;
         private readonly Dictionary<string, JObject> m_lastRequests = new Dictionary<string, JObject>();
 
         public int Port { get; }
@@ -102,15 +105,20 @@ namespace GameServer
             m_lastRequests[url] = request;
             if (url == "account/create")
             {
-                m_createdGuids.Add((string)request["guid"]);
+                m_createdGuids[(string)request["guid"]] = (string)request["gameName"];
             }
             if (url == "account/login1")
             {
                 m_lastRequests.Clear();
+                m_loginGuid = (string)request["guid"];
             }
-            if (url == "account/login1" && !m_createdGuids.Contains((string)request["guid"]))
+            if (url == "account/login1" && !m_createdGuids.ContainsKey((string)request["guid"]))
             {
                 data["err"] = new JObject { ["errno"] = -1, ["msg"] = "no player" };
+            }
+            if (url == "User/sync" && m_loginGuid != null && m_createdGuids.TryGetValue(m_loginGuid, out string name) && name != null)
+            {
+                data["UserData"]["name"] = name;
             }
             foreach (JValue value in data.Descendants().OfType<JValue>().ToList())
             {
@@ -139,7 +147,7 @@ namespace GameServer
         /// <summary>Answers set while running (a test's server state), read in place of the file of the same URL.</summary>
         public System.Collections.Concurrent.ConcurrentDictionary<string, string> Answers { get; } = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
 
-        /// <summary>The answer file, with each "$now" replaced by the current time in milliseconds.</summary>
+        /// <summary>The answer file, with each "$now" replaced by the current time in milliseconds ("$now-N": N ms before).</summary>
         private JObject Load(string url)
         {
             string path = Path.Combine(m_answers, url + ".json");
@@ -147,8 +155,9 @@ namespace GameServer
             {
                 return null;
             }
-            string now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString();
-            return JObject.Parse((text ?? File.ReadAllText(path)).Replace("\"$now\"", now));
+            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            return JObject.Parse(Regex.Replace(text ?? File.ReadAllText(path), "\"\\$now(-[0-9]+)?\"",
+                match => (now + (match.Groups[1].Success ? long.Parse(match.Groups[1].Value) : 0)).ToString()));
         }
 
         public static void Main(string[] args)

@@ -22,6 +22,12 @@ namespace UnityEngine
             Input.Reset();
         }
 
+        // The application goes to the background (true) or comes back to the foreground (false).
+        public static void Pause(bool paused) => Engine.Pause(paused);
+
+        // Keeps PlayerPrefs in the file between runs, as a device does (the player's --prefs); tests keep them in memory.
+        public static void KeepPrefsIn(string file) => PlayerPrefs.KeepIn(file);
+
         // GetKeyDown(key) is true during the next Step (KeyCode.Mouse0..2 drive GetMouseButtonDown).
         public static void PressKey(KeyCode key) => Input.Press(key);
 

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (Unity engine): the scene, the MonoBehaviour messages (Awake, OnEnable, Start, Update,
-// FixedUpdate, OnDisable, OnDestroy), deferred destruction, Instantiate and the frame loop behind Host.Step.
+// FixedUpdate, OnDisable, OnDestroy, OnApplicationPause), deferred destruction, Instantiate and the frame loop behind Host.Step.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -71,11 +71,11 @@ namespace UnityEngine
         private static readonly List<Object> s_pendingDestroy = new List<Object>();
         internal static int FrameCount;
 
-        internal static object Invoke(MethodInfo method, object target)
+        internal static object Invoke(MethodInfo method, object target, params object[] args)
         {
             try
             {
-                return method.Invoke(target, null);
+                return method.Invoke(target, args);
             }
             catch (TargetInvocationException e)
             {
@@ -403,6 +403,20 @@ namespace UnityEngine
             Coroutine.RunEndOfFrame();
             FlushDestroys();
             Input.EndFrame();
+        }
+
+        // The application goes to the background (true) or comes back (false): OnApplicationPause(bool) on enabled behaviours.
+        internal static void Pause(bool paused)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            foreach (Behaviour b in s_behaviours.ToArray())
+            {
+                MethodInfo method = b.GetType().GetMethod("OnApplicationPause", flags, null, new[] { typeof(bool) }, null);
+                if (method != null && b.m_enabledState && !b.m_destroyed)
+                {
+                    Invoke(method, b, paused);
+                }
+            }
         }
 
         internal static void Reset()

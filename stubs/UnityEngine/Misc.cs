@@ -2,6 +2,7 @@
 // JsonUtility, LayerMask, attributes and enums, plus the marker classes of namespaces the game only imports.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
@@ -82,20 +83,48 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         private static readonly Dictionary<string, object> s_values = new Dictionary<string, object>();
+        private static string s_file;
 
         public static int GetInt(string key, int defaultValue) => s_values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
 
-        public static void SetInt(string key, int value) => s_values[key] = value;
+        public static void SetInt(string key, int value) => Write(() => s_values[key] = value);
 
         public static string GetString(string key) => GetString(key, string.Empty);
 
         public static string GetString(string key, string defaultValue) => s_values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
 
-        public static void SetString(string key, string value) => s_values[key] = value ?? string.Empty;
+        public static void SetString(string key, string value) => Write(() => s_values[key] = value ?? string.Empty);
 
-        public static void DeleteKey(string key) => s_values.Remove(key);
+        public static void DeleteKey(string key) => Write(() => s_values.Remove(key));
 
-        internal static void Clear() => s_values.Clear();
+        internal static void Clear()
+        {
+            s_values.Clear();
+            s_file = null;
+        }
+
+        // From now on the prefs are kept in the file, as a device keeps them between runs; loads what it holds.
+        internal static void KeepIn(string file)
+        {
+            s_file = file;
+            if (File.Exists(file))
+            {
+                foreach (var pair in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(file)))
+                {
+                    s_values[pair.Key] = pair.Value.ValueKind == JsonValueKind.Number ? pair.Value.GetInt32() : (object)pair.Value.GetString();
+                }
+            }
+        }
+
+        private static void Write(Action change)
+        {
+            change();
+            if (s_file != null)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(s_file)));
+                File.WriteAllText(s_file, JsonSerializer.Serialize(s_values));
+            }
+        }
     }
 
     public static class SystemInfo

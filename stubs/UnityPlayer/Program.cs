@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -23,13 +24,16 @@ namespace UnityPlayer
             string server = "http://127.0.0.1:8080/";
             string data = Launcher.FindDataRoot();
             string script = null;
+            string prefs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DalveTec", "PlayerPrefs.json");
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 if (args[i] == "--server") server = args[i + 1];
                 else if (args[i] == "--data") data = args[i + 1];
                 else if (args[i] == "--script") script = args[i + 1];
+                else if (args[i] == "--prefs") prefs = args[i + 1];
             }
 
+            Host.KeepPrefsIn(prefs);
             Launcher.Launch(server, data);
             if (script != null)
             {
@@ -69,6 +73,11 @@ namespace UnityPlayer
                     case "quit": return 0;
                     case "wait": waitUntil = clock.Elapsed.TotalSeconds + float.Parse(parts[1]); break;
                     case "show": Console.WriteLine(Screen()); break;
+                    case "pause":
+                        Host.Pause(true);
+                        Thread.Sleep(TimeSpan.FromSeconds(float.Parse(parts[1])));
+                        Host.Pause(false);
+                        break;
                     case "key": Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true)); break;
                     default: Console.WriteLine(Touch(parts[0], parts.Length > 1 ? parts[1] : "", parts.Length > 2 ? parts[2] : "")); break;
                 }

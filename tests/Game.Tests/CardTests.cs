@@ -118,7 +118,7 @@ namespace Game.Tests
             {
                 OpenLibrary(game);
                 OpenFragments(game);
-                game.WaitToast(LanguageManager.GetLanguage("Redundant_Menory_Fragment", 85, "item_star_dust_name"));
+                game.WaitToast(LanguageManager.GetLanguage("Redundant_Menory_Fragment", 85, LanguageManager.GetLanguage("item_star_dust_name")));
                 Assert.Equal(85, Items.GetItemCount(10007));
                 Assert.Equal(new[] { "10/10", "10/10", "3/10" }, Labels($"{Library}/grid_card", "fragment", "txt_fragment_number"));
                 game.AssertNoErrors();

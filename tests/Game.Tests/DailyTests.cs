@@ -272,7 +272,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BeginSyncTimeAsksTheServerTimeAndUserDataTakesItsDifference()
+        public void ComingBackToTheForegroundAsksTheServerTimeAndUserDataTakesItsDifference()
         {
             using (var game = new Game())
             {
@@ -282,7 +282,8 @@ namespace Game.Tests
 
                 long ahead = DateTimeOffset.UtcNow.AddHours(2).ToUnixTimeMilliseconds();
                 game.Server.Answers["User/syncServerTime"] = "{\"timeStamp\":" + ahead + "}";
-                GameEntry.Event.Fire(BeginSyncTimeEventArgs.EventID, new BeginSyncTimeEventArgs());
+                Host.Pause(true);
+                Host.Pause(false);
                 game.StepUntil(() => (user.CurrentZoneServerTime - DateTime.Now).TotalMinutes > 100, "the server time");
                 Assert.True(Math.Abs((user.CurrentZoneServerTime - DateTime.Now.AddHours(2)).TotalSeconds) < 60);
             }

@@ -6,6 +6,7 @@ using DalveTec.Character;
 using DalveTec.Conditions;
 using DalveTec.CustomData;
 using DalveTec.Data;
+using DalveTec.Events;
 using DalveTec.Function;
 using DalveTec.GOPool;
 using DalveTec.Guide;
@@ -62,6 +63,15 @@ namespace GarviRio
             Audio = GetComponent<AudioComponent>();
             Social = GetComponent<SocialComponent>();
             AllowSkipStory = false;
+        }
+
+        // 回到前台时重新同步服务器时间
+        private void OnApplicationPause(bool pause)
+        {
+            if (!pause)
+            {
+                Event.Fire(BeginSyncTimeEventArgs.EventID, new BeginSyncTimeEventArgs());
+            }
         }
     }
 }

@@ -58,7 +58,7 @@ namespace DalveTec.Card
             if (args.data.itemInfo != null)
             {
                 Config.ItemConfig.Record item = Config.ItemConfig.FindConfigByid(args.data.itemInfo.id);
-                GameNotice.Instance.AddNotice(GameNotice.NoticeType.PublicTip, LanguageManager.GetLanguage("Redundant_Menory_Fragment", true, args.data.itemInfo.count, item.name));
+                GameNotice.Instance.AddNotice(GameNotice.NoticeType.PublicTip, LanguageManager.GetLanguage("Redundant_Menory_Fragment", true, args.data.itemInfo.count, LanguageManager.GetLanguage(item.name)));
             }
             
             GameEntry.Data.GetData<ItemData>().AddItem(args.data.itemInfo);
