@@ -188,6 +188,8 @@ namespace Game.Tests
                 game.StepUntil(() => game.Shown("UILiveReward/spoils1(Clone)[4]/txt_count"), "the rewards");
                 Assert.Equal(new[] { "300", "2", "100", "2", "1" }, Enumerable.Range(0, 5).Select(i => game.Label($"UILiveReward/spoils1(Clone)[{i}]/txt_count")));
                 game.StepUntil(() => game.Label("UILiveReward/headbig(Clone)/txt_levelup") == "+80", "the card's exp");
+                // the SSR card's frame alone; the empty slots show none
+                Assert.True(game.Shown("UILiveReward/headbig(Clone)/img_orange") && game.Present("UILiveReward/headbig(Clone)[1]") && !game.Present("UILiveReward/headbig(Clone)[1]/img_orange"));
                 LevelInfo level = GameEntry.Data.GetData<DungeonData>().GetDungeonLevel(102);
                 Assert.Equal(new[] { 3, 1 }, new[] { level.historyStar, level.challengeTimeLeft });
                 Assert.Equal(RewardState.waitReceived, level.firstRewardState);
