@@ -166,6 +166,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheMapOpenedFromTheHubShowsTheVitAndDiamondsInTheResourceBar()
+        {
+            using (var game = new Game())
+            {
+                game.EnterHub();
+                Assert.Equal("ok", game.Touch("click", "UIMainButton1/btn_city"));
+                game.StepUntil(() => game.Form<UILevel1>() != null, "the map");
+                game.Settle();
+                UIDiamond bar = game.Form<UIDiamond>();
+                Assert.True(Shown(bar, "hp") && Shown(bar, "diamond"));
+                Assert.Equal("60/60", Text(bar.m_hpValueItem, "txt_value"));
+                Assert.Equal("500", Text(bar.m_diamondValueItem, "txt_value"));
+                game.AssertNoErrors();
+            }
+        }
+
+        [Fact]
         public void APlayerLevelReachedUnlocksItsFunctionAndSavesIt()
         {
             using (var game = new Game())

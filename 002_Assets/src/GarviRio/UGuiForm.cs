@@ -122,9 +122,9 @@ namespace GarviRio
             this.BindUIChildren();
         }
 
-        protected internal override void OnOpen(object userData)
+        protected internal override void OnBeforeOpen(object userData)
         {
-            base.OnOpen(userData);
+            base.OnBeforeOpen(userData);
             m_loadingAssetCount = 0;
             m_waitOpened = true;
             m_openUserData = userData;

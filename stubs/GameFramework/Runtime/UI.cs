@@ -287,6 +287,7 @@ namespace UnityGameFramework.Runtime
             form.Paused = true;
             form.Covered = true;
             group.Forms.Insert(0, form);
+            logic.OnBeforeOpen(userData);
             logic.OnOpen(userData);
             Refresh(group);
         }
@@ -447,6 +448,11 @@ namespace UnityGameFramework.Runtime
         }
 
         protected internal virtual void OnInit(object userData)
+        {
+        }
+
+        // The fork's hook: called right before OnOpen, whether or not the form's OnOpen calls base.OnOpen.
+        protected internal virtual void OnBeforeOpen(object userData)
         {
         }
 
