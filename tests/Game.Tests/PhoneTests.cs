@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using DalveTec;
 using DalveTec.CustomData;
@@ -59,6 +61,9 @@ namespace Game.Tests
         {
             using (var game = new Game())
             {
+                // without Ben's post, so that the player's is the only one
+                game.Server.Answers["Social/sync"] = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "answers", "Social", "sync.json"))
+                    .Replace("{\"dialogState\":0,\"socialId\":201,\"eventIds\":[]},", "");
                 EnterHub(game);
                 OpenApp(game);
                 Assert.False(game.Shown("UIApp/news/sv_news/Content/newsfeed1(Clone)"));
@@ -90,6 +95,49 @@ namespace Game.Tests
                     "Charlie, stop spamming the chat!", "Noah", "Can't wait for the next stream!" },
                     Texts("UIApp/news/sv_news/Content/newsfeed1(Clone)"));
                 Assert.Equal(4, game.Requests("Social/pushNewsfeedReply"));
+                game.AssertNoErrors();
+            }
+        }
+
+        [Fact]
+        public void BensNewsfeedPostIsListedTakesAChosenCommentAndIsKeptInTheHistory()
+        {
+            using (var game = new Game())
+            {
+                EnterHub(game);
+                OpenApp(game);
+                game.StepUntil(() => game.Shown("UIApp/moment"), "the reply choices");
+                Assert.Equal(new[] { "Ben", "New mixer in the studio! #soundcheck", "Charlie", "Looks amazing!" },
+                    Texts("UIApp/news/sv_news/Content/newsfeed1(Clone)"));
+                Assert.Equal(new[] { "Post", "Can I try it?", "Nice gear, Ben." }, Texts("UIApp/moment"));
+
+                Click(game, "UIApp/moment/sv_moment/Content/box(Clone)/btn_purple");
+                game.StepUntil(() => Social.GetAllUsedNewfeedDialogInfos().Single().eventIds.Count == 3, "the reply's progress");
+                Assert.Equal(3, game.Requests("Social/pushNewsfeedReply"));
+                Assert.Equal("Anytime!", Texts("UIApp/news/sv_news/Content/newsfeed1(Clone)").Last());
+
+                Click(game, "UIApp/btn_back");
+                OpenApp(game);
+                game.StepUntil(() => game.Shown("UIApp/news/sv_news/Content/newsfeed1(Clone)"), "Ben's post");
+                Assert.Equal(new[] { "Ben", "New mixer in the studio! #soundcheck", "Charlie", "Looks amazing!", "Anytime!" },
+                    Texts("UIApp/news/sv_news/Content/newsfeed1(Clone)"));
+                game.AssertNoErrors();
+            }
+        }
+
+        [Fact]
+        public void ChatButtonOfBensBallOnTheMapOpensHisMessageTopic()
+        {
+            using (var game = new Game())
+            {
+                EnterHub(game);
+                Click(game, "UIMainButton1/btn_city");
+                game.StepUntil(() => game.Shown("UILevel1/Ben/img_head") && GameEntry.UI.UIEventEnabled, "Ben on the level map");
+                game.Wait(1f);
+                Click(game, "UILevel1/Ben/img_head");
+                game.StepUntil(() => game.Shown("UILevel1/Ben/chat"), "Ben's ball");
+                Click(game, "UILevel1/Ben/chat");
+                game.StepUntil(() => Texts("UIAppMessage/message").Contains("Hey, ready for tonight?"), "Ben's topic in the chat");
                 game.AssertNoErrors();
             }
         }
@@ -214,6 +262,7 @@ namespace Game.Tests
                 EnterHub(game);
                 OpenApp(game);
                 UIApp app = game.Form<UIApp>();
+                Assert.False(game.Shown("UIApp/recents") || game.Shown("UIApp/messages"));
                 Assert.True(game.Shown("UIApp/group2/tog_phone/img_lock"));
                 Assert.True(UnityPlayer.Program.Find("UIApp/group2/tog_phone/img_lock").GetComponent<Image>().enabled);
                 Assert.False(UnityPlayer.Program.Find("UIApp/group2/tog_message/img_lock").GetComponent<Image>().enabled);
@@ -272,9 +321,9 @@ namespace Game.Tests
                 Social.AddNewsfeedHistorys(new NewsfeedHistory(202, 202, NewsfeedType.Txt, 0));
                 Social.AddNewsfeedHistorys(new NewsfeedHistory(202, 202, NewsfeedType.Image, 1));
                 Assert.Equal(NewsfeedType.Txt, Social.FindNewsfeedHistorys(202).NewsfeedType);
-                Assert.Empty(Social.GetAllUsedNewfeedDialogInfos());
+                Assert.Equal(new[] { 201 }, Social.GetAllUsedNewfeedDialogInfos().Select(info => info.socialId));
                 Social.UpdataNewfeedData(202, "Post");
-                Assert.Equal(new[] { 202 }, Social.GetAllUsedNewfeedDialogInfos().Select(info => info.socialId));
+                Assert.Equal(new[] { 201, 202 }, Social.GetAllUsedNewfeedDialogInfos().Select(info => info.socialId));
                 Assert.Empty(Social.GetAllUnusedNewfeedDialogInfos());
                 Social.AddNewefeedHistoryItem(202, new HistoryItem(2, "feed_202_03", CommentsType.Leave));
                 Assert.Equal("feed_202_03", Social.FindNewsfeedHistorys(202).HistoryItems.Single().LanguageId);

@@ -169,6 +169,7 @@ namespace Game.Tests
                 Assert.Equal("ok", game.Touch("click", "UIDateStory/back"));
                 game.StepUntil(() => !GameEntry.UI.IsUIOpened<UIDateStory>(), "UIDateStory to close");
                 game.StepUntil(() => game.Shown("UIDateCard/txt_complete") && game.Shown("UIDateCard/date_item(Clone)[1]/heart"), "the first date done, the second open");
+                Assert.Equal(0, game.Requests("Level/result"));
                 game.AssertNoErrors();
             }
         }

@@ -32,6 +32,7 @@ namespace DalveTec.Social
             // 登录时的 Social/sync 在 Init 之前就发出新话题事件
             GameEntry.Event.Subscribe(ObtainMessageDialogEventArgs.EventID, OnObtainMessageDialog);
             GameEntry.Event.Subscribe(ObtainPhoneDialogEventArgs.EventID, OnObtainPhoneDialog);
+            GameEntry.Event.Subscribe(ObtainNewfeedDialogEventArgs.EventID, OnObtainNewfeedDialog);
         }
 
         public void Init()
@@ -41,6 +42,7 @@ namespace DalveTec.Social
                 return;
             }
 
+            GameEntry.Event.Subscribe(SendNewsfeedEventArgs.EventID, OnSendNewsfeed);
             GameEntry.Event.Subscribe(CommentNewsfeedEventArgs.EventID, OnCommentNewsfeed);
             GameEntry.Event.Subscribe(UpdateNewfeedEventArgs.EventID, OnUpdateNewfeed);
             GameEntry.Event.Subscribe(UpdateNewsfeedEventArgs.EventID, OnUpdateNewsfeed);
@@ -62,6 +64,7 @@ namespace DalveTec.Social
                 return;
             }
 
+            GameEntry.Event.Unsubscribe(SendNewsfeedEventArgs.EventID, OnSendNewsfeed);
             GameEntry.Event.Unsubscribe(CommentNewsfeedEventArgs.EventID, OnCommentNewsfeed);
             GameEntry.Event.Unsubscribe(UpdateNewfeedEventArgs.EventID, OnUpdateNewfeed);
             GameEntry.Event.Unsubscribe(UpdateNewsfeedEventArgs.EventID, OnUpdateNewsfeed);
@@ -95,6 +98,15 @@ namespace DalveTec.Social
             OnNewDialog(false, args.DialogInfo);
         }
 
+        /// <summary>
+        /// NPC 的新动态记入动态历史，朋友圈才会列出
+        /// </summary>
+        private void OnObtainNewfeedDialog(object sender, GameEventArgs e)
+        {
+            DialogInfo info = (e as ObtainNewfeedDialogEventArgs).DialogInfo;
+            GameEntry.Data.GetData<SocialData>().AddNewsfeedHistorys(new NewsfeedHistory(info.socialId, SocialConfig.FindConfigByid(info.socialId).dialogue_id));
+        }
+
         private void OnNewDialog(bool isMessage, DialogInfo info)
         {
             if (!m_isInit)
@@ -116,6 +128,16 @@ namespace DalveTec.Social
         private void ShowTips(DialogInfo info)
         {
             m_tips.Enqueue(info);
+        }
+
+        /// <summary>
+        /// 动态发表时补全它的动态历史（NPC 的动态获得时已记入）
+        /// </summary>
+        private void OnSendNewsfeed(object sender, GameEventArgs e)
+        {
+            SendNewsfeedEventArgs args = e as SendNewsfeedEventArgs;
+            int socialId = SocialConfig.FindConfigBytypedialogue_id((int)SocialType.newsfeed, args.DialogId).id;
+            GameEntry.Data.GetData<SocialData>().SetNewsfeedHistory(socialId, args.NewsfeedType, args.NpcId, args.IsExistSelect, args.ImgId, args.LanguageId);
         }
 
         private void OnCommentNewsfeed(object sender, GameEventArgs e)

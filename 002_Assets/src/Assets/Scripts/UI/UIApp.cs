@@ -109,6 +109,8 @@ namespace DalveTec.UI
             m_togglePhone.onValueChanged.AddListener(OnClickPhoneCallBack);
             m_toggleNewsFeed.onValueChanged.AddListener(OnClickNewsfeedCallBack);
             m_toggleMessage.onValueChanged.AddListener(OnClickMessageCallBack);
+            m_phoneInfo.SetActive(false);
+            m_messagesInfo.SetActive(false);
         }
 
         protected internal override void OnOpen(object userData)

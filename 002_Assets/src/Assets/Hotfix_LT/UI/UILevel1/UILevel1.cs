@@ -322,7 +322,7 @@ namespace DalveTec.UI
                     SendLevelFinishedEvent(record.id);
                 }
             }
-            else
+            else if (args.StoryData.id == record.dialog)
             {
                 GameEntry.Net.Send(new Level.ResultRequest() { id = record.id, finalStar = 3 });
                 Debug.Log(string.Format("结算关卡,id:{0},star:{1}", record.id, 3));
@@ -1156,7 +1156,7 @@ namespace DalveTec.UI
                         return _repoint;
                     case RoleFuncTipsType.Chat:
                         Data.SocialData _socialData = GameEntry.Data.GetData<DalveTec.Data.SocialData>();
-                        DialogInfo _curRoleDialog = _socialData.GetMessageDialogInfoByRoleId(m_currentRoleConfig.id);
+                        DialogInfo _curRoleDialog = m_currentRoleDialogInfo = _socialData.GetMessageDialogInfoByRoleId(m_currentRoleConfig.id);
                         return _curRoleDialog != null && !(_curRoleDialog.dialogState == DialogState.finish);
                     default:
                         break;
