@@ -908,6 +908,7 @@ namespace DalveTec.UI
                         item.transform.localPosition = new Vector3(m_BubbleItemPrefab.transform.localPosition.x, -allhight, 0);
                         item.transform.localScale = Vector3.one;
                         item.SetActive(true);
+                        item.OnBubbleItemClickCallBack -= OnBubbleClickCallBasck;
                         item.OnBubbleItemClickCallBack += OnBubbleClickCallBasck;
                         item.SetData(m_dialogInfos[i], m_curPagType);
                         m_bubbleItemItems.Add(item);
@@ -1530,6 +1531,11 @@ namespace DalveTec.UI
                 {
                     m_imgLockBg.SetActive(false);
                     m_imgLock2.SetActive(false);
+                }
+                else
+                {
+                    m_imgLockBg.SetActive(true);
+                    m_imgLock2.SetActive(true);
                 }
             }
 
