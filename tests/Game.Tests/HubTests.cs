@@ -379,5 +379,21 @@ namespace Game.Tests
                 Assert.Equal(2, counted.Count);
             }
         }
+
+        [Fact]
+        public void AnObjectReleasedToThePoolIsHandedOutAgainActive()
+        {
+            using (var game = new Game())
+            {
+                game.StepUntil(() => game.Form<UIStart>() != null, "the Start screen");
+                var prefab = new GameObject("item");
+                GameObject item = GameEntry.GOPool.GetGameObjectByPrefab(prefab);
+                GameEntry.GOPool.ReleaseObject(item);
+                Assert.False(item.activeSelf);
+                game.Wait(0.1f);
+                Assert.Same(item, GameEntry.GOPool.GetGameObjectByPrefab(prefab));
+                Assert.True(item.activeSelf);
+            }
+        }
     }
 }

@@ -178,6 +178,7 @@ namespace DalveTec.GOPool
                     m_freeObjects.Enqueue(Instantiate(this.Prefab));
                 }
                 GameObject go = m_freeObjects.Dequeue();
+                go.SetActive(true);
                 m_usingObjects.Add(go);
                 go.AddComponent<PooledObject>().pool = this;
                 ReleaseTimer = 0;
