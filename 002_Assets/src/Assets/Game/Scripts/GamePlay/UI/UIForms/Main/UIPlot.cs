@@ -208,6 +208,8 @@ namespace DalveTec.UI
             {
                 m_imgMyNameBG.enabled = false;
                 m_txtMyName.enabled = false;
+                m_imgNpcNameBG.enabled = true;
+                m_txtNpcName.enabled = true;
                 var config = RoleConfig.FindConfigByid(npc);
                 
                 m_imgNpcNameBG.color = new Color(config.back_colour.r, config.back_colour.g, config.back_colour.b,
@@ -223,6 +225,8 @@ namespace DalveTec.UI
             {
                 m_imgNpcNameBG.enabled = false;
                 m_txtNpcName.enabled = false;
+                m_imgMyNameBG.enabled = true;
+                m_txtMyName.enabled = true;
                 m_txtDialog.text = LanguageManager.GetLanguage(word);
                 LayoutRebuilder.ForceRebuildLayoutImmediate(m_txtDialog.rectTransform);
             }
