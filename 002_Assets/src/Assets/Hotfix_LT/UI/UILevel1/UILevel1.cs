@@ -221,6 +221,7 @@ namespace DalveTec.UI
                 else
                 {
                     temp = m_chapterPosItemList[i];
+                    temp.SetActive(true);
                 }
                 temp.SetPosData(this, Config.SceneConfig.FindConfigByid(m_chapterConfig.scene[i]), m_waypoint, m_chapterConfig, m_currentLevelConfig,
                     m_levelRoleIconItem, m_levelIconItem, m_levelMoreFuncBtnItem,
@@ -601,7 +602,7 @@ namespace DalveTec.UI
                 tempRolIcon = m_chapterRoleItemList.Find(a => a.GetCurrentRoleConfig.id == _roleConfig.id);
                 if (tempRolIcon == null)
                 {
-                    List<RoleIconItem> _tempList = m_chapterMoreViewItem.GetRoleItemList;
+                    List<RoleIconItem> _tempList = m_chapterMoreViewItem != null ? m_chapterMoreViewItem.GetRoleItemList : null;
                     if (_tempList != null)
                     {
                         tempRolIcon = _tempList.Find(a => a.GetCurrentRoleConfig.id == _roleConfig.id);
