@@ -155,6 +155,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADungeonWhoseStoryLevelIsNotOpenYetShowsTheUnlockConditionOnItsFirstPage()
+        {
+            using (var game = new Game())
+            {
+                ServerState(game, "[]");
+                game.EnterHub();
+                OpenMap(game);
+                OpenBensDungeon(game);
+                Assert.Equal(LanguageManager.GetLanguage("70000", 1, 1), game.Label("UIInstance/group4/txt_storyline"));
+                game.AssertNoErrors();
+            }
+        }
+
+        [Fact]
         public void ALevelShowsItsRewardsAndChallengesAndPlaysBensCardsToTheRewardThenAgainToAFailure()
         {
             using (var game = new Game())

@@ -140,7 +140,7 @@ namespace DalveTec.UI
             List<int> dungeodidlist = new List<int>(m_copyDic.Keys);
             int dungeonid = dungeodidlist[_page];
 
-            Config.DungeonConfig.Record oldDungeon = m_currentPageDungeon;
+            Config.DungeonConfig.Record oldDungeon = _page > 0 ? Config.DungeonConfig.FindConfigByid(dungeodidlist[_page - 1]) : null;
             m_currentPageDungeon = Config.DungeonConfig.FindConfigByid(dungeonid);
 
             //副本下关卡信息
@@ -771,7 +771,7 @@ namespace DalveTec.UI
 
                     Config.LevelConfig.Record chapterLink = Config.LevelConfig.FindConfigByid(m_dungoneConfig.unlcok.id);
                     int chapterLevel = Config.LevelConfig.GetChapterLevels(chapterLink.chapter).FindIndex(a => a.id == m_dungoneConfig.unlcok.id) + 1;
-                    m_dungeonStartDes.text = (isconditionFinish ? LanguageManager.GetLanguage(levelConfig.desc) : (levelInfo == null ? LanguageManager.GetLanguage("dungeon_unlocking_condition", LanguageManager.GetLanguage(_oldDungeonConfig.chapter)) : LanguageManager.GetLanguage("70000", chapterLink.chapter, chapterLevel)));
+                    m_dungeonStartDes.text = (isconditionFinish ? LanguageManager.GetLanguage(levelConfig.desc) : (levelInfo == null && _oldDungeonConfig != null ? LanguageManager.GetLanguage("dungeon_unlocking_condition", LanguageManager.GetLanguage(_oldDungeonConfig.chapter)) : LanguageManager.GetLanguage("70000", chapterLink.chapter, chapterLevel)));
                 }
             }
 
