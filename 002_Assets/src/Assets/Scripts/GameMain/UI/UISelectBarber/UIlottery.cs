@@ -197,7 +197,7 @@ namespace DalveTec.UI
             get
             {
                 int OverCount = 0;
-                for (int i = 0; i < m_userProfile.drawCardInfo.Count; i++)
+                for (int i = 0; m_userProfile.drawCardInfo != null && i < m_userProfile.drawCardInfo.Count; i++)
                 {
                     // 0为已选择
                     if (m_userProfile.drawCardInfo[i].status == 0)
