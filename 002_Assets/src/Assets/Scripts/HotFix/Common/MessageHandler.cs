@@ -485,6 +485,11 @@ namespace DalveTec.Social
             var frameEvent = GameEntry.Event;
 
             var args = new CommonEventArgs<FinishCardPreEventResponse>(msg.errno, msg.errmsg, msg.data);
+            if (args.HasError())
+            {
+                Debug.LogWarning(URL + "错误码:" + args.data?.err?.errno + "框架错误码:" + args.errno);
+                return;
+            }
 
             CardData cardData = GameEntry.Data.GetData<CardData>();
             CardInfo cardInfo = cardData.FindCardInfoById(args.data.request.cardId);
