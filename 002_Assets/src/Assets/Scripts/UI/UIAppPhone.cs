@@ -124,6 +124,7 @@ namespace DalveTec.UI
            m_txtSelection.text = message.GetLanguage();
             m_imgSelectProgress.fillAmount = 0;
             m_destProgress = 0;
+            OnSelect = null;
         }
     }
 
