@@ -104,6 +104,11 @@ namespace DalveTec.UI
 
             float[] scales = new[]{0.7f, 0.85f, 1f};
             float[] star = new float[] {commonConfig.one_star_require / 100f,commonConfig.two_star_require / 100f,1f};
+            for (int i = 0; i < m_likeItems.Count; i++)
+            {
+                GameEntry.GOPool.ReleaseObject(m_likeItems[i].gameObject);
+            }
+            m_likeItems.Clear();
             for (int i = 0; i < 3; i++)
             {
                 LikeItem item = GameEntry.GOPool.GetGameObjectByPrefab<LikeItem>(m_likeItemPrefab);
