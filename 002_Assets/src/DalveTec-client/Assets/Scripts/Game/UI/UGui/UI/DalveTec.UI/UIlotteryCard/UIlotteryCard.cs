@@ -107,6 +107,7 @@ namespace DalveTec.UI
             m_cardBgWhiteImg.raycastTarget = true;
             if (GameEntry.UI.IsUIOpened<UIAppPhone>())
             {
+                alphaTween.Kill();
                 ResetWindow();
                 Debug.LogWarning("电话已经打开");
             }
