@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 
 namespace DalveTec.UI
 {
@@ -8,7 +9,7 @@ namespace DalveTec.UI
     /// 横向分页滚动：挂在 ScrollRect 上，滚动停下后停靠到最近的一页；
     /// 设置 CurrentPageIndex 会滑动到该页。当前页变化时发出 OnPageChanged
     /// </summary>
-    public class ScrollRectPaging : MonoBehaviour
+    public class ScrollRectPaging : MonoBehaviour, IBeginDragHandler, IEndDragHandler
     {
         private const float POSITION_EPSILON = 0.0001f;
 
@@ -25,6 +26,7 @@ namespace DalveTec.UI
 
         private float m_lastPosition;
         private bool m_settling;
+        private bool m_dragging;
 
         /// <summary>
         /// 当前页变化，参数为新页码（从 0 开始）
@@ -74,6 +76,22 @@ namespace DalveTec.UI
             {
                 m_lastPosition = ScrollRect.horizontalNormalizedPosition;
             }
+        }
+
+        public void OnBeginDrag(PointerEventData eventData)
+        {
+            m_dragging = true;
+            m_moving = false;
+        }
+
+        public void OnEndDrag(PointerEventData eventData)
+        {
+            m_dragging = false;
+        }
+
+        private void OnDisable()
+        {
+            m_dragging = false;
         }
 
         private void SetPage(int index, bool animate)
@@ -140,7 +158,7 @@ namespace DalveTec.UI
 
             // 被拖动（或被代码改动）后，等滚动停下再停靠到最近的一页
             float current = ScrollRect.horizontalNormalizedPosition;
-            if (float.IsNaN(m_lastPosition) || Math.Abs(current - m_lastPosition) > POSITION_EPSILON)
+            if (m_dragging || float.IsNaN(m_lastPosition) || Math.Abs(current - m_lastPosition) > POSITION_EPSILON)
             {
                 m_lastPosition = current;
                 m_settling = true;
