@@ -532,8 +532,9 @@ namespace DalveTec.UI
 
         private void OnGetServerDataFinished()
         {
-            if (m_webResponse == null)
+            if (m_webResponse == null || m_webResponse.data == null || m_webResponse.data.gameServerList == null)
             {
+                m_webResponse = null;
                 return;
             }
 
