@@ -174,6 +174,12 @@ namespace DalveTec.UI
         {
             base.OnClose(userData);
 
+            if (m_phoneSoundID != null)
+            {
+                GameEntry.Audio.StopSfx(m_phoneSoundID.Value);
+                m_phoneSoundID = null;
+            }
+
             if (m_phoneDialogFsm != null)//销毁
             {
                 Destroy(m_phoneDialogFsm);
