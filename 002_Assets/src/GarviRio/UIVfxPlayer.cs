@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Config;
 using GameFramework.Resource;
 using UnityEngine;
@@ -31,6 +32,7 @@ namespace GarviRio
 
         private State m_state = State.Loading;
         private int m_loadingCount;
+        private readonly List<object> m_assets = new List<object>();
         private float m_timer;
         private bool m_loopStopped;
         private bool m_stopHard;
@@ -180,6 +182,14 @@ namespace GarviRio
                 {
                     m_loadingCount--;
                     OnVfxLoaded(asset as GameObject, vfxIndex);
+                    if (this == null)
+                    {
+                        GameEntry.Resource.UnloadAsset(asset);
+                    }
+                    else
+                    {
+                        m_assets.Add(asset);
+                    }
                 },
                 (name, status, errorMessage, userData) =>
                 {
@@ -398,6 +408,18 @@ namespace GarviRio
             m_state = State.Finished;
             RaiseFinished();
             Destroy(gameObject);
+        }
+
+        /// <summary>
+        /// 特效实例随播放器销毁，这时才释放载入的资源
+        /// </summary>
+        private void OnDestroy()
+        {
+            for (int i = 0; i < m_assets.Count; i++)
+            {
+                GameEntry.Resource.UnloadAsset(m_assets[i]);
+            }
+            m_assets.Clear();
         }
 
         private void RaiseFinished()
