@@ -199,7 +199,7 @@ namespace DalveTec.UI
 
                 bool isDoneDate = doneDate == m_dateInfo.date_stage.Count || 
                     (tempDateDateInfo != null && tempDateDateInfo.state == DialogState.finish);
-                m_dateProgress.DOFillAmount(doneCount / m_dateInfo.date_stage.Count, 1);
+                m_dateProgress.DOFillAmount(doneDate / m_dateInfo.date_stage.Count, 1);
 
                 this.m_dateHeartHalf.enabled = false;
                 this.PlayHeartHalfEffect(m_isDonePreEventLimitHalf);
