@@ -241,7 +241,7 @@ namespace DalveTec.Data
             string accountString = PlayerPrefs.GetString("ACCOUNT",null);
             if (string.IsNullOrEmpty(accountString))
             {
-                accountString =System.Guid.NewGuid().ToString().Replace('-','\0');
+                accountString =System.Guid.NewGuid().ToString().Replace("-",string.Empty);
                 PlayerPrefs.SetString("ACCOUNT", accountString);
             }
             return accountString;
