@@ -54,6 +54,10 @@ namespace DalveTec.Data
         {
             LevelInfo info;
             m_levelInfoDic.TryGetValue(levelId, out info);
+            if (info == null)
+            {
+                return;
+            }
 
             info.challengeTimeLeft += count;
             GameEntry.Event.Fire(UpdateDungeonEventArgs.EventId, new UpdateDungeonEventArgs(info));
