@@ -106,7 +106,7 @@ namespace DalveTec.Data
                 ChapterInfo newChapter = new ChapterInfo()
                 {
                     Id = obj.chapter,
-                    CurrentStar = 0,
+                    CurrentStar = GetChapterTotalStarCount(obj.chapter),
                     ReceiveReward = false
                 };
                 m_chapters.Add(newChapter.Id, newChapter);
