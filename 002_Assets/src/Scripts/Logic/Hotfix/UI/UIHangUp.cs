@@ -490,7 +490,7 @@ namespace DalveTec.UI
                 m_isFinish = timeSpan.Ticks < 0;
                 int curTime = timeSpan.Hours * 3600 + timeSpan.Minutes * 60 + timeSpan.Seconds;
                 this.m_imgBar.fillAmount = (1 - curTime / m_allNum);
-                this.m_txtTimer.text = m_isFinish ? "00:00" : timeSpan.Minutes.ToString("00") + ":" + timeSpan.Seconds.ToString("00");
+                this.m_txtTimer.text = m_isFinish ? "00:00" : (timeSpan.TotalHours >= 1 ? ((int)timeSpan.TotalHours).ToString("00") + ":" : string.Empty) + timeSpan.Minutes.ToString("00") + ":" + timeSpan.Seconds.ToString("00");
                 if (m_isFinish)
                 {
                     if (m_timer != null)
