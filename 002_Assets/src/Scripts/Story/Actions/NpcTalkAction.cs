@@ -84,7 +84,7 @@ namespace DalveTec.Story.Actions
             base.OnExit();
             GameEntry.Event.Unsubscribe(FinishStepEventArgs.EventID, OnStepFinished);
             GameEntry.Event.Fire(HideNpcTalkEventArgs.EventID, new HideNpcTalkEventArgs());
-            if (!string.IsNullOrEmpty(mouthAction.name))
+            if (mouthAction != null && !string.IsNullOrEmpty(mouthAction.name))
             {
                 RoleActionConfig.Record record = RoleActionConfig.FindConfigByname(mouthAction.name);
                 
