@@ -682,7 +682,7 @@ namespace DalveTec.UI
             {
                 var itemCfg = ItemConfig.FindConfigByid(m_itemInfo.id);
                 var cardConfig = CardConfig.FindConfigByid(itemCfg.use_effect[0].count);
-                GameEntry.Data.GetData<global::DalveTec.Data.ItemData>().RemoveItem(cardConfig.piece.id, m_itemInfo.count);
+                GameEntry.Data.GetData<global::DalveTec.Data.ItemData>().RemoveItem(cardConfig.piece.id, cardConfig.piece.num);
                 GameEntry.Data.GetData<global::DalveTec.Data.ItemData>().RemoveItem(cardConfig.piece.coinid, cardConfig.piece.coinnum);
                 m_itemInfo = null;
                 m_allItemInfos = m_itemProfile.FindItemInfosByType(Config.ItemConfig_Type.fragment);
