@@ -385,6 +385,7 @@ namespace DalveTec.UI
                 selectItem.transform.localPosition = Vector3.zero;
                 selectItem.transform.localScale = Vector3.one;
                 selectItem.SetActive(true);
+                selectItem.OnItemClickCallBack -= OnItemClickCallBack;
                 selectItem.OnItemClickCallBack += OnItemClickCallBack;
                 selectItem.SetData(i, strs[i].GetLanguage());
                 m_selectItems.Add(selectItem);
