@@ -1,5 +1,5 @@
 // Stand-in for PlayMaker (HutongGames.PlayMaker): the attributes the game's actions carry, and VariableType.
-// No TooltipAttribute here: the actions use UnityEngine's (shared/thirdparty.md, S4).
+// No TooltipAttribute here: the actions use UnityEngine's.
 using System;
 
 namespace HutongGames.PlayMaker

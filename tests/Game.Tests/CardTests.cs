@@ -12,7 +12,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Card library and card details (jobs E1 to E8). The player of User/sync owns 1003 (Ben, SSR, 5 stars, level 60,
+    /// Card library and card details. The player of User/sync owns 1003 (Ben, SSR, 5 stars, level 60,
     /// star rewards 2 and 3 claimed), 1102 (Charlie, level 10, 1 star) and 1001 (Ben, level 1, 1 star), exp items
     /// 2001 x10 and 2002 x5, star crystals 20001 x3, fragments of the owned 1001 and 1102 and of 1201 (enough),
     /// 1202 (enough, but its merge costs more gold than the player has) and 1101 (too few).

@@ -14,7 +14,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Ben's dungeon (jobs D1 to D5): DungeonConfig 1, its chapter story level 101 (story 2101, open once level 1 is
+    /// Ben's dungeon: DungeonConfig 1, its chapter story level 101 (story 2101, open once level 1 is
     /// cleared) and its live levels 102 (1 dungeon vit, 2 challenges a day) and 103 (6 dungeon vit, more than the 5 that
     /// recover). The player of User/sync has started none of it and owns Ben's cards 1001 and 1003.
     /// </summary>

@@ -15,7 +15,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Live-stream levels (job C2). Level 2 of chapter 1 is the live level: viewer 600, charm ×1.5, creative ×0.5, the
+    /// Live-stream levels. Level 2 of chapter 1 is the live level: viewer 600, charm ×1.5, creative ×0.5, the
     /// others ×1, pre-live story 1002. The player of User/sync is level 1 (all four attributes 10) and owns 1003 (level
     /// 60, 5 stars), 1102 (level 10, 1 star) and 1001 (level 1, 1 star).
     /// </summary>

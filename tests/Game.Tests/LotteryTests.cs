@@ -15,7 +15,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Memory draw (job F1). The stand-in server gives the boxes of Ben, Charlie and Noah; box 0 draws Ben's 1001,
+    /// Memory draw. The stand-in server gives the boxes of Ben, Charlie and Noah; box 0 draws Ben's 1001,
     /// which the player of User/sync owns, box 1 Charlie's new 1101 and box 2 two of Noah's role stars (item 10008).
     /// MemoryConfig[1]: a free draw every 1440 minutes, else price[0] = 100 diamonds; a further pick costs
     /// price[picks made] (50, then 80).

@@ -14,7 +14,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The phone (jobs G1 to G4). Social/sync gives Ben's message topic 101, the player's message topic 102,
+    /// The phone. Social/sync gives Ben's message topic 101, the player's message topic 102,
     /// Ben's newsfeed topic 201, the player's newsfeed topic 202 and Ben's call 301, none started; the Calls tab
     /// unlocks when level 1 is cleared, which the player of User/sync has not done.
     /// </summary>
