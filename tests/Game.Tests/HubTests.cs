@@ -289,6 +289,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AfterSigningInAgainTheFavourTipsStillShowAndPassTheQueueOn()
+        {
+            using (var game = new Game())
+            {
+                game.EnterHub();
+                PlayerPrefs.DeleteKey("LAST_SERVER_CODE");
+                GameEntry.Event.Fire(this, new DalveTec.Events.LogoutEventArgs());
+                game.StepUntil(() => PlayerPrefs.GetString("LAST_SERVER_CODE") != "", "the server list");
+                game.EnterHub();
+                UIIntimacyTips intimacy = game.Form<UIIntimacyTips>();
+                Grant(GameEntry.Data.GetData<RoleData>(), "AddFavorInfoByRoleIdAndAddNum", 1, 10);
+                GameNotice.Instance.AddNotice(GameNotice.NoticeType.PublicTip, "after the favour");
+                game.StepUntil(() => intimacy.m_roleFavorInfo.gameObject.activeSelf, "the favour tips");
+                game.StepUntil(() => game.Toast("after the favour"), "the toast after the favour tips", 10);
+            }
+        }
+
+        [Fact]
         public void GameNoticeShowsOneNoticeAtATimeAndGroupsFollowingToasts()
         {
             using (var game = new Game())

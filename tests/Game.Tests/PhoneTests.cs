@@ -273,6 +273,13 @@ namespace Game.Tests
                 Click(game, "UIApp/group2/tog_message");
                 Assert.True(app.m_toggleMessage.isOn);
                 Assert.False(game.Shown("UIApp/news"));
+
+                // unlocked, as clearing level 1 does, the tab lists the calls under its title
+                GameEntry.CustomData.GetCustomData<FunctionData>().UnlockedFunctions.Add(Config.FunctionUnlockConfig_Type.telephone);
+                Click(game, "UIApp/btn_back");
+                OpenApp(game);
+                Click(game, "UIApp/group2/tog_phone");
+                Assert.True(game.Shown("UIApp/recents/txt_recents"));
                 game.AssertNoErrors();
             }
         }
@@ -298,6 +305,8 @@ namespace Game.Tests
                 Social.RemoveCurrentOldSocialId(Message(101));
                 Assert.Empty(Social.GetAllMessageDialogInfos());
                 Assert.Equal("msg_101_01", Social.FindFinishMessageHistorysBySocialId(102).Single().MessageHistoryItems.Single().LanguageId);
+                var synced = (SocialCustomData)Newtonsoft.Json.JsonConvert.DeserializeObject(SocialHistory.Serialize(), typeof(SocialCustomData));
+                Assert.Equal("msg_101_01", synced.FindFinishMessageHistorysBySocialId(102).Single().MessageHistoryItems.Single().LanguageId);
 
                 Social.AddMessageActiveSocial(Message(102));
                 Assert.Equal(new[] { 102 }, Social.GetAllMessageDialogInfos().Select(info => info.socialId));

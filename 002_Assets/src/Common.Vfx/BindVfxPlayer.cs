@@ -58,10 +58,10 @@ namespace Common.Vfx
             if (m_startVfx != null)
                 m_startVfx.SetActive(m_holder.IsVisible());
 
-            if (m_loopVfx != null)
+            else if (m_loopVfx != null)
                 m_loopVfx.SetActive(m_holder.IsVisible());
 
-            if (m_disappearVfx != null)
+            else if (m_disappearVfx != null)
                 m_disappearVfx.gameObject.SetActive(m_holder.IsVisible());
         }
     }

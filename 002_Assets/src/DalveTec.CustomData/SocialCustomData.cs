@@ -12,7 +12,7 @@ namespace DalveTec.CustomData
         /// <summary>
         /// 短信已完成的记录
         /// </summary>
-        private Dictionary<int, MessageHistory> m_finishMessageHistorys = new Dictionary<int, MessageHistory>();
+        public Dictionary<int, MessageHistory> m_finishMessageHistorys = new Dictionary<int, MessageHistory>();
 
         internal bool IsExitDialog(int socialId)
         {

@@ -1019,8 +1019,8 @@ namespace DalveTec.UI
 
             internal void SetData()
             {
-                m_title.SetActive(true);
                 OnReset();
+                m_title.SetActive(true);
                 m_socialProfile = GameEntry.Data.GetData<SocialData>();
                 List<DialogInfo> list = m_socialProfile.GetAllPhoneDialogInfos();
                 m_hight = 81;

@@ -17,12 +17,12 @@ namespace DalveTec.UI
         {
             base.OnInit(userData);
             m_popUpInfo.OnPopUpShowEndCallBack += OnPopUpShowEndCallBack;
-            m_roleFavorInfo.OnAnimationEndCallback += OnAnimationEndCallback;
-            GameEntry.Event.Subscribe(NoticeAddArg.EventId, AddIntimacyTip);
         }
         protected internal override void OnOpen(object userData)
         {
             base.OnOpen(userData);
+            m_roleFavorInfo.OnAnimationEndCallback += OnAnimationEndCallback;
+            GameEntry.Event.Subscribe(NoticeAddArg.EventId, AddIntimacyTip);
             AddIntimacyTip(0, null);
         }
 
