@@ -294,6 +294,7 @@ namespace Game.Tests
             using (var game = new Game())
             {
                 game.EnterHub();
+                // back to the Start screen as the error dialog's buttons do; it shows the last server until the list comes back
                 PlayerPrefs.DeleteKey("LAST_SERVER_CODE");
                 GameEntry.Event.Fire(this, new DalveTec.Events.LogoutEventArgs());
                 game.StepUntil(() => PlayerPrefs.GetString("LAST_SERVER_CODE") != "", "the server list");
@@ -303,6 +304,7 @@ namespace Game.Tests
                 GameNotice.Instance.AddNotice(GameNotice.NoticeType.PublicTip, "after the favour");
                 game.StepUntil(() => intimacy.m_roleFavorInfo.gameObject.activeSelf, "the favour tips");
                 game.StepUntil(() => game.Toast("after the favour"), "the toast after the favour tips", 10);
+                game.AssertNoErrors();
             }
         }
 
